@@ -1,0 +1,28 @@
+namespace DALNETRA
+{
+	public enum DALNETRALanguage
+	{
+		kULNeutralLanguage = 0,
+		kULEnglish = 1,
+		kULFrench = 2,
+		kULSpanish = 3,
+		kULGerman = 4,
+		kULItalian = 5,
+		kULPortuguese = 6,
+		kULNorwegian = 7,
+		kULLatin = 8,
+		kULEsperanto = 9,
+		kULRussian = 10,
+		kULDutch = 11,
+		kULPolish = 12,
+		kULChinese = 13,
+		kULKlingon = 14,
+		kULTurkish = 15,
+		kULHaitian = 16,
+		/// <summary>
+		/// End marker one past kULHaitian; kULSynonyms at 255 sits outside that range.
+		/// </summary>
+		kULEndLanguages = 17,
+		kULSynonyms = 255
+	}
+}

@@ -1,0 +1,9 @@
+namespace DALNETRA
+{
+	/// <summary>
+	/// Declares no members. String conversion here uses DALNETRAStringUtilities instead.
+	/// </summary>
+	public class DALNETRAStringTools
+	{
+	}
+}
