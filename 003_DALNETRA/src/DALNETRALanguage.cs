@@ -23,6 +23,19 @@ namespace DALNETRA
 		/// End marker one past kULHaitian; kULSynonyms at 255 sits outside that range.
 		/// </summary>
 		kULEndLanguages = 17,
+		kULJapanese = 18,
+		kULKorean = 19,
+		kULArabic = 20,
+		kULAmericanEnglish = 21,
+		kULBritishEnglish = 22,
+		/// <summary>
+		/// Any language; used by products that are not tied to a language pair.
+		/// </summary>
+		kULUniversal = 23,
+		/// <summary>
+		/// Marks the language pair of an unlock code; no module has this language.
+		/// </summary>
+		kULUnlockCodeLanguage = 254,
 		kULSynonyms = 255
 	}
 }

@@ -57,6 +57,8 @@ namespace DALNETRA
 
 		public static uint kULRenmelixGeneralProduct;
 
+		public static uint kULCollinsProduct;
+
 		public static uint kULNProducts;
 
 		public static uint kULDefaultProduct;
@@ -71,6 +73,7 @@ namespace DALNETRA
 			// is not one past the last index; a loop using it as an exclusive bound skips the last
 			// product.
 			DALNETRAProduct.kULNProducts = 18u;
+			DALNETRAProduct.kULCollinsProduct = 19u;
 			DALNETRAProduct.kULRenmelixGeneralProduct = 18u;
 			DALNETRAProduct.kULRenmelixManualProduct = 17u;
 			DALNETRAProduct.kULCEDPlusThesaurusProduct = 16u;
