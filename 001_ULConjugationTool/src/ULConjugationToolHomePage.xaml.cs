@@ -192,13 +192,12 @@ namespace ULConjugationTool
             ObservableCollection<KeyValuePair<DALNETRALanguage, string>> newLanguages = new ObservableCollection<KeyValuePair<DALNETRALanguage, string>>();
 
             DALNETRADataManager dataManager = AltaLor.DataManager;
-            // Goes through every enum value between Afrikaans and NoLanguage, so it depends on how
+            // Goes through every enum value between kULEnglish and kULEndLanguages, so it depends on how
             // that enum is ordered.
-            for (DALNETRALanguage lang = DALNETRALanguage.Afrikaans; lang < DALNETRALanguage.NoLanguage; ++lang)
+            for (DALNETRALanguage lang = DALNETRALanguage.kULEnglish; lang < DALNETRALanguage.kULEndLanguages; ++lang)
             {
-                if (dataManager.isConjugationLanguageAvailable(lang) && lang != DALNETRALanguage.Hausa)
+                if (dataManager.isConjugationLanguageAvailable(lang))
                 {
-                    // Hausa is a workaround limitation in DALNETRA ListHeadwordsCmd file and thus we need to disable it for not.
                     newLanguages.Add(new KeyValuePair<DALNETRALanguage,string>(lang,lang.GetDisplayableName()));
                 }
             }
@@ -294,8 +293,7 @@ namespace ULConjugationTool
             // The page script must be loaded before focus moves into the browser, so the home page
             // is reloaded and the search is repeated in LoadCompleted. Nothing happens if no
             // document has been loaded yet.
-            mshtml.HTMLDocumentClass doc = ((mshtml.HTMLDocumentClass)(this.webBrowser.Document));
-            if (doc != null)
+            if (this.webBrowser.Document != null)
             {
 
                 // We'll set the web browser's initial focus and selection after the page is done loading

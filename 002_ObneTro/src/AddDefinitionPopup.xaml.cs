@@ -36,8 +36,8 @@ namespace ObneTro
         }
 
         /// <summary>
-        /// Opens the popup pre-filled to edit an existing entry; userAdditionArgs must describe a
-        /// definition, since its DefinitionID throws for a term.
+        /// Opens the popup pre-filled to edit an existing entry; userAdditionArgs carries the term
+        /// and the definition being edited.
         /// </summary>
         public AddDefinitionPopup(DALNETRATerm term, DALNETRADefinition definition, DALNETRADMIterator iter, UserAdditionArgs userAdditionArgs, ObneTroHomePage parent)
         {

@@ -218,7 +218,7 @@ namespace ObneTro
         public ObneTroHomePage(ObneTroState state)
             : this()
         {
-            if (state.Module.SearchLanguage == DALNETRALanguage.lKLINGON || state.Module.TranslationLanguage == DALNETRALanguage.lKLINGON)
+            if (state.Module.SearchLanguage == DALNETRALanguage.kULKlingon || state.Module.TranslationLanguage == DALNETRALanguage.kULKlingon)
             {
                 if (!AltaLor.KlingonIsLastUsedDictionary)
                     AltaLor.KlingonIsLastUsedDictionary = true;
@@ -402,12 +402,9 @@ namespace ObneTro
         /// </summary>
         private void webBrowserFocusCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            mshtml.HTMLDocumentClass doc = (mshtml.HTMLDocumentClass)webBrowser.Document;
-
-
             // if we don't do this first then some tools will whine because tabintoing doesn't do
             // anything because nothing is loaded into the browser.
-            if (doc != null)
+            if (webBrowser.Document != null)
             {
                 this.webBrowser.LoadCompleted += new LoadCompletedEventHandler(webBrowserFocus_LoadCompleted);
                 this.NavigateToWebHome();
@@ -492,8 +489,8 @@ namespace ObneTro
             // caching options, and IE's not being able to cache 3 Klingon delete
             // icons.
             this.webBrowser.LoadCompleted += new LoadCompletedEventHandler(webBrowser_ChangeLanguageLoadCompleted);
-            if ((this.languageChooser.SelectedItem as ULModuleInfo).SearchLanguage == DALNETRALanguage.lKLINGON
-                || (this.languageChooser.SelectedItem as ULModuleInfo).TranslationLanguage == DALNETRALanguage.lKLINGON)
+            if ((this.languageChooser.SelectedItem as ULModuleInfo).SearchLanguage == DALNETRALanguage.kULKlingon
+                || (this.languageChooser.SelectedItem as ULModuleInfo).TranslationLanguage == DALNETRALanguage.kULKlingon)
             {
                 AltaLor.KlingonIsLastUsedDictionary = true;
             }
@@ -673,7 +670,7 @@ namespace ObneTro
 
             // For Klingon the conjugate item is relabelled to dissect, and Click_Conjugate opens
             // the dissector for that language.
-            if (dictionaryLanguage == DALNETRALanguage.lKLINGON)
+            if (dictionaryLanguage == DALNETRALanguage.kULKlingon)
                 RightClickConjugateMenuItem.Header = Properties.Resources.RClickMenuDissect;
             else
                 RightClickConjugateMenuItem.Header = Properties.Resources.RClickMenuConjugate;
@@ -688,7 +685,7 @@ namespace ObneTro
             DisableEventHandling();
             SearchBox.Text = LastWordRightClickedOn.Key;
             EnableEventHandling();
-            if (LastWordRightClickedOn.Value == DALNETRALanguage.lKLINGON)
+            if (LastWordRightClickedOn.Value == DALNETRALanguage.kULKlingon)
             {
                 bool success = AltaLor.NavigateToToolsHomepage("ULKlingonDissectorAgent", null, null);
                 
@@ -934,12 +931,11 @@ namespace ObneTro
         }
 
         /// <summary>
-        /// The index advances only while it is below Count - 2, and otherwise wraps to 0. For
-        /// example, with 5 items, indices 0 to 2 advance and index 3 wraps.
+        /// The index advances while it is below Count - 1, and the last item wraps to 0.
         /// </summary>
         public void SelectNextModuleInLanguageChooser()
         {
-            if (this.languageChooser.SelectedIndex < this.languageChooser.Items.Count - 2)
+            if (this.languageChooser.SelectedIndex < this.languageChooser.Items.Count - 1)
             {
                 this.languageChooser.SelectedIndex += 1;
             }
@@ -1016,14 +1012,14 @@ namespace ObneTro
                 // The saved state must carry the reversed module, so a later Back replays the
                 // direction that was actually shown.
                 state.Module = reversedModule;
-                DrawResults(seeAlsoBlock, mainBlock);
+                DrawResults(mainBlock, seeAlsoBlock);
                 this.DisableEventHandling();
                 this.ChangeSearchDirection();
                 this.EnableEventHandling();
             }
             else
             {
-                DrawResults(seeAlsoBlock, mainBlock);
+                DrawResults(mainBlock, seeAlsoBlock);
             }
             SaveStateIfNecessary(state);
             this.stateAtLastSearch = state;
@@ -1062,7 +1058,7 @@ namespace ObneTro
                                                                 true,
                                                                 out mainBlock,
                                                                 out seeAlsoBlock);
-            DrawResults(seeAlsoBlock, mainBlock);
+            DrawResults(mainBlock, seeAlsoBlock);
 
             SaveStateIfNecessary(state);
             this.stateAtLastSearch = state;

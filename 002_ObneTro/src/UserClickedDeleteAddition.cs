@@ -3,48 +3,30 @@ namespace ObneTro
     using System;
 
     /// <summary>
-    /// Identifies a clicked user addition by one number that counts as either a term ID or a
-    /// definition ID, depending on bIsTerm.
+    /// Identifies a clicked user addition by its term ID and its 1-based definition ID.
     /// </summary>
     public class UserAdditionArgs : EventArgs
     {
-        protected uint iCmdInstance;
-        protected bool bIsTerm;
-        public UserAdditionArgs(uint iCmd, bool bIsTerm)
+        protected uint iTermID;
+        protected uint iDefinitionID;
+        public UserAdditionArgs(uint iTermID, uint iDefinitionID)
         {
-            this.iCmdInstance = iCmd;
-            this.bIsTerm = bIsTerm;
+            this.iTermID = iTermID;
+            this.iDefinitionID = iDefinitionID;
         }
 
-        /// <summary>
-        /// Reading the ID of the wrong kind throws rather than returning the number.
-        /// </summary>
         public uint TermID
         {
             get
             {
-                if(bIsTerm == true)
-                {
-                    return iCmdInstance;
-                }
-                else
-                {
-                    throw new Exception("Div clicked is a definition, not a term");
-                }
+                return iTermID;
             }
         }
         public uint DefinitionID
         {
             get
             {
-                if (bIsTerm == false)
-                {
-                    return iCmdInstance;
-                }
-                else
-                {
-                    throw new Exception("Div clicked is a term, not a definition");
-                }
+                return iDefinitionID;
             }
         }
     }

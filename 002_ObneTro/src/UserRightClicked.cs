@@ -3,18 +3,27 @@ namespace ObneTro
     using System;
 
     /// <summary>
-    /// Carries the numeric command instance of a right click.
+    /// Carries the word of a right click and the CSS class of its element.
     /// </summary>
     public class UserRightClickedArgs : EventArgs
     {
-        protected uint iCmdInstance;
-        public UserRightClickedArgs(uint iCmd)
+        protected string sWord;
+        protected string sCssClass;
+        public UserRightClickedArgs(string sWord, string sCssClass)
         {
-            this.iCmdInstance = iCmd;
+            this.sWord = sWord;
+            this.sCssClass = sCssClass;
         }
-        public uint CmdInstance
+        public string Word
         {
-            get { return iCmdInstance; }
+            get { return sWord; }
+        }
+        /// <summary>
+        /// "w" for a search-side word, "dW" for a translation-side word.
+        /// </summary>
+        public string CssClass
+        {
+            get { return sCssClass; }
         }
     }
     public delegate void UserRightClickedHandler(object sender, UserRightClickedArgs e);

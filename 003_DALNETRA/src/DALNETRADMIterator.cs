@@ -174,18 +174,64 @@ namespace DALNETRA
 		}
 
 		/// <summary>
-		/// The index is passed as is; range checking is left to the native call.
+		/// The 1-based definition id is passed as is; range checking is left to the native call.
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
-		public unsafe bool isDefinitionModifiable(int definitionIndex)
+		public unsafe bool isDefinitionModifiable(uint definitionIndex)
 		{
-			return ULDMIterator.isDefinitionModifiable(this.mULDMIterator, definitionIndex);
+			return ULDMIterator.isDefinitionModifiable(this.mULDMIterator, (int)definitionIndex);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
-		public unsafe bool deleteDefinition(int definitionIndex)
+		public unsafe bool deleteDefinition(uint definitionIndex)
 		{
-			return ULDMIterator.deleteDefinition(this.mULDMIterator, definitionIndex);
+			return ULDMIterator.deleteDefinition(this.mULDMIterator, (int)definitionIndex);
+		}
+
+		/// <summary>
+		/// A copy of the term at the iterator's position, with its definitions (1-based ids in the
+		/// native calls, index id - 1 here) and features.
+		/// </summary>
+		public unsafe DALNETRATerm current()
+		{
+			DALNETRATerm term = new DALNETRATerm();
+			ulstring* text = DALNETRAStringUtilities.newUlString(null);
+			ULDMIterator.getTermString(this.mULDMIterator, 0, text);
+			term.mHeadword = DALNETRAStringUtilities.convertUlString(text);
+			ULDMIterator.getTermString(this.mULDMIterator, 1, text);
+			term.mText = DALNETRAStringUtilities.convertUlString(text);
+			ULDMIterator.getTermString(this.mULDMIterator, 2, text);
+			term.mPartOfSpeech = DALNETRAStringUtilities.convertUlString(text);
+			term.mLanguage = (DALNETRALanguage)ULDMIterator.getTermNumber(this.mULDMIterator, 0);
+			term.mTranslationLanguage = (DALNETRALanguage)ULDMIterator.getTermNumber(this.mULDMIterator, 1);
+			term.mPartOfSpeechRank = ULDMIterator.getTermNumber(this.mULDMIterator, 2);
+			term.mFeatures = this.features(0u, ULDMIterator.getTermNumber(this.mULDMIterator, 4), text);
+			term.mDefinitions = new DALNETRADefinition[ULDMIterator.getTermNumber(this.mULDMIterator, 3)];
+			for (uint definitionID = 1u; definitionID <= term.mDefinitions.Length; definitionID++)
+			{
+				DALNETRADefinition definition = new DALNETRADefinition();
+				ULDMIterator.getDefinitionString(this.mULDMIterator, definitionID, 0, text);
+				definition.mText = DALNETRAStringUtilities.convertUlString(text);
+				ULDMIterator.getDefinitionString(this.mULDMIterator, definitionID, 1, text);
+				definition.mPartOfSpeech = DALNETRAStringUtilities.convertUlString(text);
+				definition.mPartOfSpeechRank = ULDMIterator.getDefinitionNumber(this.mULDMIterator, definitionID, 0);
+				definition.mPriority = ULDMIterator.getDefinitionNumber(this.mULDMIterator, definitionID, 1);
+				definition.mFeatures = this.features(definitionID, ULDMIterator.getDefinitionNumber(this.mULDMIterator, definitionID, 2), text);
+				term.mDefinitions[definitionID - 1u] = definition;
+			}
+			DALNETRAStringUtilities.deleteUlString(text);
+			return term;
+		}
+
+		private unsafe DALNETRAPair<string, uint>[] features(uint definitionID, uint count, ulstring* text)
+		{
+			DALNETRAPair<string, uint>[] result = new DALNETRAPair<string, uint>[count];
+			for (uint index = 0u; index < count; index++)
+			{
+				uint type = ULDMIterator.getFeature(this.mULDMIterator, definitionID, index, text);
+				result[index] = new DALNETRAPair<string, uint>(DALNETRAStringUtilities.convertUlString(text), type);
+			}
+			return result;
 		}
 
 		public unsafe uint getMaxPosition()

@@ -1,4 +1,5 @@
 using System;
+using nint = System.IntPtr;
 using System.Security;
 using DALNETRA;
 
@@ -35,8 +36,7 @@ namespace DALNETRA
 		public bool mRegistered;
 
 		/// <summary>
-		/// Reads only through the product at offset 72; the date, days used and registered flag
-		/// stay at their field defaults.
+		/// Reads the full record, the same offsets convertULRegistration writes.
 		/// </summary>
 		public unsafe DALNETRARegistrationInfo(ULRegistrationInfo* info)
 		{
@@ -49,6 +49,11 @@ namespace DALNETRA
 			this.mSecondLanguage = (DALNETRALanguage)(*(int*)((nint)info + 64));
 			this.mMajorVersionNumber = (uint)(*(int*)((nint)info + 68));
 			this.mProduct = (uint)(*(int*)((nint)info + 72));
+			this.mYear = (uint)(*(int*)((nint)info + 76));
+			this.mMonth = (uint)(*(int*)((nint)info + 80));
+			this.mDay = (uint)(*(int*)((nint)info + 84));
+			this.mNDaysUsed = (uint)(*(int*)((nint)info + 88));
+			this.mRegistered = *(bool*)((nint)info + 92);
 		}
 
 		/// <summary>

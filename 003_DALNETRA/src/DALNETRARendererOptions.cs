@@ -77,13 +77,10 @@ namespace DALNETRA
 			ULRendererOptions.setMatchMode(this.mRendererOptions, n);
 		}
 
-		/// <summary>
-		/// Always returns false whatever was set, and does not read the native option.
-		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
-		public bool hasAddWordMarks()
+		public unsafe bool hasAddWordMarks()
 		{
-			return false;
+			return ULRendererOptions.hasAddWordMarks(this.mRendererOptions);
 		}
 
 		public unsafe void setAddWordMarks([MarshalAs(UnmanagedType.U1)] bool b)

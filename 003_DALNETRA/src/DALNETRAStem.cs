@@ -1,4 +1,5 @@
 using System;
+using nint = System.IntPtr;
 using System.Security;
 using DALNETRA;
 

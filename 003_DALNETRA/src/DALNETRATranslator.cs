@@ -79,6 +79,54 @@ namespace DALNETRA
           	Module1.zk(translator, dataManager.getULDataManager());
 		}
 		
+		/// <summary>
+		/// Searches text from lang1 into lang2 in the product's modules with the options' search type
+		/// (stemmed or regex, with its regex flags) and puts the terms found in iterator, positioned
+		/// at the first; returns how many were found.
+		/// </summary>
+		public unsafe int search(string text, DALNETRALanguage lang1, DALNETRALanguage lang2, uint product, DALNETRASearchOptions options, DALNETRADMIterator iterator)
+		{
+			ULSearchOptions* nativeOptions = (ULSearchOptions*) MEMORY.operator_new(ULSearchOptions.Size);
+			options.convertULSearchOptions(nativeOptions);
+			ulstring* textString = DALNETRAStringUtilities.newUlString(text);
+			int result = Module1.zl(translator, textString, (ULLanguage) lang1, (ULLanguage) lang2, product, nativeOptions, iterator.mULDMIterator);
+			DALNETRAStringUtilities.deleteUlString(textString);
+			ULSearchOptions.destroy(nativeOptions);
+			MEMORY.operator_delete(nativeOptions);
+			return result;
+		}
+
+		/// <summary>
+		/// The terms from the iterator's position on as XHTML, as many as the options allow; the
+		/// iterator does not move.
+		/// </summary>
+		public unsafe string render(DALNETRADMIterator iterator, DALNETRARendererOptions options)
+		{
+			ulstring* result = DALNETRAStringUtilities.newUlString(null);
+			Module1.zm(translator, iterator.mULDMIterator, options.mRendererOptions, result);
+			return DALNETRAStringUtilities.takeUlString(result);
+		}
+
+		/// <summary>
+		/// The term at the iterator's position as XHTML.
+		/// </summary>
+		public unsafe string renderCurrentTerm(DALNETRADMIterator iterator, DALNETRARendererOptions options)
+		{
+			ulstring* result = DALNETRAStringUtilities.newUlString(null);
+			Module1.zo(translator, iterator.mULDMIterator, options.mRendererOptions, result);
+			return DALNETRAStringUtilities.takeUlString(result);
+		}
+
+		/// <summary>
+		/// The see-also block of the terms from the iterator's position on; empty when there is none.
+		/// </summary>
+		public unsafe string renderSeeAlso(DALNETRADMIterator iterator, DALNETRARendererOptions options)
+		{
+			ulstring* result = DALNETRAStringUtilities.newUlString(null);
+			Module1.zp(translator, iterator.mULDMIterator, options.mRendererOptions, result);
+			return DALNETRAStringUtilities.takeUlString(result);
+		}
+
 		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool flag)
 		{
 			if(flag)

@@ -12,8 +12,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Navigation;
 
-using mshtml;
-
 using DALNETRA;
 using raltetia;
 using raltetia.Tools;
@@ -166,25 +164,25 @@ namespace ULExamplesTool
         {
             ObservableCollection<KeyValuePair<DALNETRALanguage, String>> languageChooserSource = new ObservableCollection<KeyValuePair<DALNETRALanguage, String>>();
 
-            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.English, DALNETRALanguage.English.GetDisplayableName()));
+            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.kULEnglish, DALNETRALanguage.kULEnglish.GetDisplayableName()));
 
-            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.American, DALNETRALanguage.American.GetDisplayableName()));
+            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.kULAmericanEnglish, DALNETRALanguage.kULAmericanEnglish.GetDisplayableName()));
 
-            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.Spanish, DALNETRALanguage.Spanish.GetDisplayableName()));
+            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.kULSpanish, DALNETRALanguage.kULSpanish.GetDisplayableName()));
 
-            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.French, DALNETRALanguage.French.GetDisplayableName()));
+            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.kULFrench, DALNETRALanguage.kULFrench.GetDisplayableName()));
 
-            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.Italian, DALNETRALanguage.Italian.GetDisplayableName()));
+            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.kULItalian, DALNETRALanguage.kULItalian.GetDisplayableName()));
 
-            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.Portuguese, DALNETRALanguage.Portuguese.GetDisplayableName()));
+            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.kULPortuguese, DALNETRALanguage.kULPortuguese.GetDisplayableName()));
 
-            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.Japanese, DALNETRALanguage.Japanese.GetDisplayableName()));
+            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.kULJapanese, DALNETRALanguage.kULJapanese.GetDisplayableName()));
 
-            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.Korean, DALNETRALanguage.Korean.GetDisplayableName()));
+            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.kULKorean, DALNETRALanguage.kULKorean.GetDisplayableName()));
 
-            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.Russian, DALNETRALanguage.Russian.GetDisplayableName()));
+            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.kULRussian, DALNETRALanguage.kULRussian.GetDisplayableName()));
 
-            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.German, DALNETRALanguage.German.GetDisplayableName()));
+            languageChooserSource.Add(new KeyValuePair<DALNETRALanguage, String>(DALNETRALanguage.kULGerman, DALNETRALanguage.kULGerman.GetDisplayableName()));
 
             languageChooser.ItemsSource = languageChooserSource;
 
@@ -226,7 +224,7 @@ namespace ULExamplesTool
         {
             // Giving the Internet Explorer ActiveX component back focus
 
-            var doc = (HTMLDocumentClass)webBrowser.Document;
+            var doc = webBrowser.Document;
             // Renavigating to the same source is how focus is returned; focus is set once that
             // load completes.
             if (doc != null)

@@ -141,7 +141,7 @@ namespace MelleTra
 			
 			if (info.Product == DALNETRAProduct.kULValdavanProduct ||
 			    info.Product == DALNETRAProduct.kULMedicalProduct ||
-				info.Product == DALNETRAProduct.kULLarousseGeneralProduct)
+				info.Product == DALNETRAProduct.kULRenmelixGeneralProduct)
 				e.Accepted = true;
 			else
 				e.Accepted = false;
@@ -195,7 +195,7 @@ namespace MelleTra
 				System.Console.WriteLine("index=" + index + " Possibleindexcount=" + this.possibleIndexes.Count);
 				// The slot comes from the shrinking pool of indexes, so each index in the pool is
 				// used at most once.
-				this.shuffledCards.Insert(this.possibleIndexes[index], cards[n]);
+				this.shuffledCards[this.possibleIndexes[index]] = cards[n];
 				System.Console.WriteLine("Inserting card with group " + cards[n].Group + " " + cards[n].DisplayOrder + " at position " + this.possibleIndexes[index]);
 				this.possibleIndexes.RemoveAt(index);
 			}

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Documents;
-using Microsoft.Windows.Controls;
 
 namespace MelleTra
 {

@@ -89,7 +89,8 @@ namespace MelleTra
 			string fileName = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 			fileName = System.IO.Path.Combine(fileName, AltaLor.ApplicationDataDirectory);
 			fileName = System.IO.Path.Combine(fileName, userDataFileName);
-			// FileMode.Create truncates any existing file, and the directory must already exist.
+			// FileMode.Create truncates any existing file; the directory is created when missing.
+			Directory.CreateDirectory(System.IO.Path.GetDirectoryName(fileName));
 			FileStream saveFile = new FileStream(fileName, FileMode.Create);
 			try
 			{
@@ -148,8 +149,8 @@ namespace MelleTra
 		private sealed class FlashcardsBinder : SerializationBinder
 		{
 			/// <summary>
-			/// Only typeName is compared and assemblyName is ignored, so a change of assembly name
-			/// or version does not stop loading.
+			/// Only typeName is compared and assemblyName is ignored, and the list is matched by its
+			/// element type's name alone, so a change of assembly name or version does not stop loading.
 			/// </summary>
 			public override Type BindToType(string assemblyName, string typeName)
 			{
@@ -157,7 +158,7 @@ namespace MelleTra
 					return typeof(ULFlashcard);
 				if (typeName == typeof(ULFlashcard[]).FullName)
 					return typeof(ULFlashcard[]);
-				if (typeName == typeof(List<ULFlashcard>).FullName)
+				if (typeName.StartsWith(typeof(List<>).FullName + "[[" + typeof(ULFlashcard).FullName + ","))
 					return typeof(List<ULFlashcard>);
 				throw new SerializationException("Unexpected type in flashcards data: " + typeName);
 			}

@@ -16,7 +16,6 @@ using System.IO;
 using raltetia;
 using raltetia.Tools;
 using DALNETRA;
-using Microsoft.Windows.Controls;
 
 namespace MelleTra {
     /// <summary>
@@ -144,15 +143,15 @@ namespace MelleTra {
 			foreach (DALNETRAModuleType dict in dictionaryList) {
 				string imagePath;
 				if (dict.mProduct == DALNETRAProduct.kULCEDLiteProduct || dict.mProduct == DALNETRAProduct.kULCEDProduct
-					|| dict.mProduct == DALNETRAProduct.kULCEDProProduct || dict.mProduct == DALNETRAProduct.kULCobuildAdvancedProduct
-					|| dict.mProduct == DALNETRAProduct.kULCobuildProduct || dict.mProduct == DALNETRAProduct.kULCollinsProduct
+					|| dict.mProduct == DALNETRAProduct.kULCEDProProduct || dict.mProduct == DALNETRAProduct.kULDranoroAdvancedProduct
+					|| dict.mProduct == DALNETRAProduct.kULDranoroProduct || dict.mProduct == DALNETRAProduct.kULCollinsProduct
 					|| dict.mProduct == DALNETRAProduct.kULConciseProduct) {
 					imagePath = Path.Combine(AltaLor.SupportFilesDirectoryPath, "ObneTro\\ULDictionaryCollins.png");
 				}
 				else if (dict.mProduct == DALNETRAProduct.kULValdavanProduct) {
 					imagePath = Path.Combine(AltaLor.SupportFilesDirectoryPath, "ObneTro\\ULDictionaryValdavan.png");
 				}
-				else if (dict.mProduct == DALNETRAProduct.kULLarousseGeneralProduct || dict.mProduct == DALNETRAProduct.kULLarousseManualProduct) {
+				else if (dict.mProduct == DALNETRAProduct.kULRenmelixGeneralProduct || dict.mProduct == DALNETRAProduct.kULRenmelixManualProduct) {
 					imagePath = Path.Combine(AltaLor.SupportFilesDirectoryPath, "ObneTro\\VOX_tiny.png");
 				}
 				KeyValuePair<DALNETRALanguage, DALNETRALanguage> languagePair = new KeyValuePair<DALNETRALanguage, DALNETRALanguage>(dict.mFirstLanguage, dict.mSecondLanguage);
@@ -365,6 +364,17 @@ namespace MelleTra {
 				ICollectionView cardsView = CollectionViewSource.GetDefaultView(cardsListView.ItemsSource);
 				cardsView.Refresh();
 				SetNoCardsFrameVisibility();
+			}
+		}
+
+		/// <summary>
+		/// The grid commits the cell to the card only after this event, so the edited text is
+		/// pushed to the card first and then saved.
+		/// </summary>
+		private void cardsListView_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e) {
+			if (e.EditAction == DataGridEditAction.Commit) {
+				e.EditingElement.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+				FlashcardsData.Save();
 			}
 		}
 

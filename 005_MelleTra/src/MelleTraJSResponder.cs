@@ -1,4 +1,4 @@
-using dalnetra;
+using raltetia.Tools;
 using raltetia;
 
 namespace MelleTra
@@ -7,7 +7,7 @@ namespace MelleTra
     /// ComVisible lets COM-based callers reach the public members.
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(true)]
-    public class MelleTraJSResponder
+    public class MelleTraJSResponder : JSResponder
     {
     }
 }

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 
-using dalnetra;
 using raltetia;
 
 namespace MelleTra

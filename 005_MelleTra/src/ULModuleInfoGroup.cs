@@ -6,7 +6,6 @@ using System.Windows.Controls;
 
 using DALNETRA;
 using raltetia.Tools;
-using DALNETRA.Tools;
 using raltetia;
 
 namespace MelleTra
@@ -46,7 +45,7 @@ namespace MelleTra
         public string GetGroupDisplayNames(DALNETRALanguage searchLanguage, DALNETRALanguage translationLanguage)
         {
             var sb = new StringBuilder();
-            // Checked before AnyLanguage, so a pair where both sides are AnyLanguage gets the
+            // Checked before kULSynonyms, so a pair where both sides are kULSynonyms gets the
             // dictionary key, not the thesaurus key.
             if (searchLanguage == translationLanguage)
             {
@@ -55,7 +54,7 @@ namespace MelleTra
                 sb.Append(Properties.Resources.ResourceManager.GetString
                     (searchLanguage.ToString() + "ModuleSelectDictionary", ToolCultureResources.CurrentCulture));
             }
-            else if (translationLanguage == DALNETRALanguage.AnyLanguage)
+            else if (translationLanguage == DALNETRALanguage.kULSynonyms)
             {
                 sb.Append(Properties.Resources.ResourceManager.GetString
                     (searchLanguage.ToString() + "ModuleSelectThesaurus", ToolCultureResources.CurrentCulture));

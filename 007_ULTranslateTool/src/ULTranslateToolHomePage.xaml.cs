@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Navigation;
 using System.Windows.Interop;
 
-using mshtml;
 using Microsoft.Win32;
 
 using DALNETRA;
@@ -132,61 +131,61 @@ namespace ULTranslateTool
             ObservableCollection<ULModuleInfo> moduleInfos = new ObservableCollection<ULModuleInfo>();
 
             // English
-            ULModuleInfo EnglishFrench = new ULModuleInfo(DALNETRALanguage.kULEnglishLanguage, DALNETRALanguage.kULFrenchLanguage, DALNETRAProduct.kULValdavanProduct);
+            ULModuleInfo EnglishFrench = new ULModuleInfo(DALNETRALanguage.kULEnglish, DALNETRALanguage.kULFrench, DALNETRAProduct.kULValdavanProduct);
             ULModuleInfo FrenchEnglish = EnglishFrench.CreateReversedModule();
             moduleInfos.Add(EnglishFrench);
             moduleInfos.Add(FrenchEnglish);
 
-            ULModuleInfo EnglishItalian = new ULModuleInfo(DALNETRALanguage.kULEnglishLanguage, DALNETRALanguage.kULItalianLanguage, DALNETRAProduct.kULValdavanProduct);
+            ULModuleInfo EnglishItalian = new ULModuleInfo(DALNETRALanguage.kULEnglish, DALNETRALanguage.kULItalian, DALNETRAProduct.kULValdavanProduct);
             ULModuleInfo ItalianEnglish = EnglishItalian.CreateReversedModule();
             moduleInfos.Add(EnglishItalian);
             moduleInfos.Add(ItalianEnglish);
 
-            ULModuleInfo EnglishSpanish = new ULModuleInfo(DALNETRALanguage.kULEnglishLanguage, DALNETRALanguage.kULSpanishLanguage, DALNETRAProduct.kULValdavanProduct);
+            ULModuleInfo EnglishSpanish = new ULModuleInfo(DALNETRALanguage.kULEnglish, DALNETRALanguage.kULSpanish, DALNETRAProduct.kULValdavanProduct);
             ULModuleInfo SpanishEnglish = EnglishSpanish.CreateReversedModule();
             moduleInfos.Add(EnglishSpanish);
             moduleInfos.Add(SpanishEnglish);
 
-            ULModuleInfo EnglishDutch = new ULModuleInfo(DALNETRALanguage.kULEnglishLanguage, DALNETRALanguage.kULDutchLanguage, DALNETRAProduct.kULValdavanProduct);
+            ULModuleInfo EnglishDutch = new ULModuleInfo(DALNETRALanguage.kULEnglish, DALNETRALanguage.kULDutch, DALNETRAProduct.kULValdavanProduct);
             ULModuleInfo DutchEnglish = EnglishDutch.CreateReversedModule();
             moduleInfos.Add(EnglishDutch);
             moduleInfos.Add(DutchEnglish);
 
-            ULModuleInfo EnglishGerman = new ULModuleInfo(DALNETRALanguage.kULEnglishLanguage, DALNETRALanguage.kULGermanLanguage, DALNETRAProduct.kULValdavanProduct);
+            ULModuleInfo EnglishGerman = new ULModuleInfo(DALNETRALanguage.kULEnglish, DALNETRALanguage.kULGerman, DALNETRAProduct.kULValdavanProduct);
             ULModuleInfo GermanEnglish = EnglishGerman.CreateReversedModule();
             moduleInfos.Add(EnglishGerman);
             moduleInfos.Add(GermanEnglish);
 
             // French
-            ULModuleInfo FrenchGerman = new ULModuleInfo(DALNETRALanguage.kULFrenchLanguage, DALNETRALanguage.kULGermanLanguage, DALNETRAProduct.kULValdavanProduct);
+            ULModuleInfo FrenchGerman = new ULModuleInfo(DALNETRALanguage.kULFrench, DALNETRALanguage.kULGerman, DALNETRAProduct.kULValdavanProduct);
             ULModuleInfo GermanFrench = FrenchGerman.CreateReversedModule();
             moduleInfos.Add(FrenchGerman);
             moduleInfos.Add(GermanFrench);
 
-            ULModuleInfo FrenchSpanish = new ULModuleInfo(DALNETRALanguage.kULFrenchLanguage, DALNETRALanguage.kULSpanishLanguage, DALNETRAProduct.kULValdavanProduct);
+            ULModuleInfo FrenchSpanish = new ULModuleInfo(DALNETRALanguage.kULFrench, DALNETRALanguage.kULSpanish, DALNETRAProduct.kULValdavanProduct);
             ULModuleInfo SpanishFrench = FrenchSpanish.CreateReversedModule();
             moduleInfos.Add(FrenchSpanish);
             moduleInfos.Add(SpanishFrench);
 
-            ULModuleInfo FrenchItalian = new ULModuleInfo(DALNETRALanguage.kULFrenchLanguage, DALNETRALanguage.kULItalianLanguage, DALNETRAProduct.kULValdavanProduct);
+            ULModuleInfo FrenchItalian = new ULModuleInfo(DALNETRALanguage.kULFrench, DALNETRALanguage.kULItalian, DALNETRAProduct.kULValdavanProduct);
             ULModuleInfo ItalianFrench = FrenchItalian.CreateReversedModule();
             moduleInfos.Add(FrenchItalian);
             moduleInfos.Add(ItalianFrench);
 
             // Italian
-            ULModuleInfo ItalianGerman = new ULModuleInfo(DALNETRALanguage.kULItalianLanguage, DALNETRALanguage.kULGermanLanguage, DALNETRAProduct.kULValdavanProduct);
+            ULModuleInfo ItalianGerman = new ULModuleInfo(DALNETRALanguage.kULItalian, DALNETRALanguage.kULGerman, DALNETRAProduct.kULValdavanProduct);
             ULModuleInfo GermanItalian = ItalianGerman.CreateReversedModule();
             moduleInfos.Add(ItalianGerman);
             moduleInfos.Add(GermanItalian);
 
             // Dutch
-            ULModuleInfo DutchGerman = new ULModuleInfo(DALNETRALanguage.kULDutchLanguage, DALNETRALanguage.kULGermanLanguage, DALNETRAProduct.kULValdavanProduct);
+            ULModuleInfo DutchGerman = new ULModuleInfo(DALNETRALanguage.kULDutch, DALNETRALanguage.kULGerman, DALNETRAProduct.kULValdavanProduct);
             ULModuleInfo GermanDutch = DutchGerman.CreateReversedModule();
             moduleInfos.Add(DutchGerman);
             moduleInfos.Add(GermanDutch);
 
             // Special case: UK English-International English
-            ULModuleInfo UKEnglishIEnglish = new ULModuleInfo(DALNETRALanguage.kULBritishEnglishLanguage, DALNETRALanguage.kULEnglishLanguage,
+            ULModuleInfo UKEnglishIEnglish = new ULModuleInfo(DALNETRALanguage.kULBritishEnglish, DALNETRALanguage.kULEnglish,
                 DALNETRAProduct.kULValdavanProduct);
             ULModuleInfo IEnglishUKEnglish = UKEnglishIEnglish.CreateReversedModule();
             moduleInfos.Add(UKEnglishIEnglish);
@@ -238,7 +237,7 @@ namespace ULTranslateTool
         {
             // Focus is given by reloading the current page and tabbing into it once loading
             // completes.
-            HTMLDocumentClass htmldDoc = (HTMLDocumentClass)webBrowser.Document;
+            object htmldDoc = webBrowser.Document;
             if (htmldDoc != null)
             {
                 webBrowser.LoadCompleted += new LoadCompletedEventHandler(webBrowserFocus_LoadCompleted);

@@ -166,8 +166,8 @@ namespace raltetia
                     dataManager.addAllowedProduct(DALNETRAProduct.kULValdavanProduct);
                     dataManager.addAllowedProduct(DALNETRAProduct.kULConciseProduct);
                     dataManager.addAllowedProduct(DALNETRAProduct.kULMedicalProduct);
-                    dataManager.addAllowedProduct(DALNETRAProduct.kULLarousseGeneralProduct);
-                    dataManager.addAllowedProduct(DALNETRAProduct.kULLarousseManualProduct);
+                    dataManager.addAllowedProduct(DALNETRAProduct.kULRenmelixGeneralProduct);
+                    dataManager.addAllowedProduct(DALNETRAProduct.kULRenmelixManualProduct);
 
                     // Take legacy user additions out of the dictionaries directory.
                     FixLegacyUserAdditionFiles(DictionaryDirectory, UserAdditionsDirectory);
@@ -284,8 +284,8 @@ namespace raltetia
                 dataManager.addAllowedProduct(DALNETRAProduct.kULValdavanProduct);
                 dataManager.addAllowedProduct(DALNETRAProduct.kULConciseProduct);
                 dataManager.addAllowedProduct(DALNETRAProduct.kULMedicalProduct);
-                dataManager.addAllowedProduct(DALNETRAProduct.kULLarousseGeneralProduct);
-                dataManager.addAllowedProduct(DALNETRAProduct.kULLarousseManualProduct);
+                dataManager.addAllowedProduct(DALNETRAProduct.kULRenmelixGeneralProduct);
+                dataManager.addAllowedProduct(DALNETRAProduct.kULRenmelixManualProduct);
 
                 LoadDictionaryData(DictionaryDirectory);
                 LoadDictionaryData(UserAdditionsDirectory);
@@ -680,14 +680,14 @@ namespace raltetia
 
             // GetString with an explicit culture falls back through parent cultures to the neutral
             // resources when a translation is missing.
-            dm.setRendererString(DALNETRARendererString.kHTMLRendererAlternateSpellings, resourceManager.GetString("kXHTMLStringAlternateSpelling", ci));
-            dm.setRendererString(DALNETRARendererString.kHTMLRendererAntonyms, resourceManager.GetString("kXHTMLStringAntonyms", ci));
-            dm.setRendererString(DALNETRARendererString.kHTMLRendererEmpty, resourceManager.GetString("kXHTMLStringEmpty", ci));
-            dm.setRendererString(DALNETRARendererString.kHTMLRendererEtymology, resourceManager.GetString("kXHTMLStringEtymology", ci));
-            dm.setRendererString(DALNETRARendererString.kHTMLRendererHomographs, resourceManager.GetString("kXHTMLStringHomonyms", ci));
-            dm.setRendererString(DALNETRARendererString.kHTMLRendererPhrases, resourceManager.GetString("kXHTMLStringPhrases", ci));
-            dm.setRendererString(DALNETRARendererString.kHTMLRendererSynonyms, resourceManager.GetString("kXHTMLStringSynonyms", ci));
-            dm.setRendererString(DALNETRARendererString.kHTMLRendererUsageNotes, resourceManager.GetString("kXHTMLStringUsageNote", ci));
+            dm.setRendererString(DALNETRARendererString.kXHTMLStringAlternateSpelling, resourceManager.GetString("kXHTMLStringAlternateSpelling", ci));
+            dm.setRendererString(DALNETRARendererString.kXHTMLStringAntonyms, resourceManager.GetString("kXHTMLStringAntonyms", ci));
+            dm.setRendererString(DALNETRARendererString.kXHTMLStringEmpty, resourceManager.GetString("kXHTMLStringEmpty", ci));
+            dm.setRendererString(DALNETRARendererString.kXHTMLStringEtymology, resourceManager.GetString("kXHTMLStringEtymology", ci));
+            dm.setRendererString(DALNETRARendererString.kXHTMLStringHomonyms, resourceManager.GetString("kXHTMLStringHomonyms", ci));
+            dm.setRendererString(DALNETRARendererString.kXHTMLStringPhrases, resourceManager.GetString("kXHTMLStringPhrases", ci));
+            dm.setRendererString(DALNETRARendererString.kXHTMLStringSynonyms, resourceManager.GetString("kXHTMLStringSynonyms", ci));
+            dm.setRendererString(DALNETRARendererString.kXHTMLStringUsageNote, resourceManager.GetString("kXHTMLStringUsageNote", ci));
         }
 
         /// <summary>

@@ -6,36 +6,46 @@ namespace raltetia
 		{
 			switch (language)
 			{
-				case DALNETRA.DALNETRALanguage.German:
+				case DALNETRA.DALNETRALanguage.kULGerman:
 					return Properties.Resources.LanguageDisplayName_German;
-				case DALNETRA.DALNETRALanguage.English:
+				case DALNETRA.DALNETRALanguage.kULEnglish:
 					return Properties.Resources.LanguageDisplayName_English;
-				case DALNETRA.DALNETRALanguage.Spanish:
+				case DALNETRA.DALNETRALanguage.kULSpanish:
 					return Properties.Resources.LanguageDisplayName_Spanish;
-				case DALNETRA.DALNETRALanguage.French:
+				case DALNETRA.DALNETRALanguage.kULFrench:
 					return Properties.Resources.LanguageDisplayName_French;
-				case DALNETRA.DALNETRALanguage.Portuguese:
+				case DALNETRA.DALNETRALanguage.kULPortuguese:
 					return Properties.Resources.LanguageDisplayName_Portuguese;
-				case DALNETRA.DALNETRALanguage.Italian:
+				case DALNETRA.DALNETRALanguage.kULItalian:
 					return Properties.Resources.LanguageDisplayName_Italian;
-				case DALNETRA.DALNETRALanguage.Norwegian:
+				case DALNETRA.DALNETRALanguage.kULNorwegian:
 					return Properties.Resources.LanguageDisplayName_Norwegian;
-				case DALNETRA.DALNETRALanguage.Latin:
+				case DALNETRA.DALNETRALanguage.kULLatin:
 					return Properties.Resources.LanguageDisplayName_Latin;
-				case DALNETRA.DALNETRALanguage.Haitian:
+				case DALNETRA.DALNETRALanguage.kULHaitian:
 					return Properties.Resources.LanguageDisplayName_Haitian;
-				case DALNETRA.DALNETRALanguage.Dutch:
+				case DALNETRA.DALNETRALanguage.kULDutch:
 					return Properties.Resources.LanguageDisplayName_Dutch;
-				case DALNETRA.DALNETRALanguage.Polish:
+				case DALNETRA.DALNETRALanguage.kULPolish:
 					return Properties.Resources.LanguageDisplayName_Polish;
-				case DALNETRA.DALNETRALanguage.Russian:
+				case DALNETRA.DALNETRALanguage.kULRussian:
 					return Properties.Resources.LanguageDisplayName_Russian;
-				case DALNETRA.DALNETRALanguage.Esperanto:
+				case DALNETRA.DALNETRALanguage.kULEsperanto:
 					return Properties.Resources.LanguageDisplayName_Esperanto;
-				case DALNETRA.DALNETRALanguage.Chinese:
+				case DALNETRA.DALNETRALanguage.kULChinese:
 					return Properties.Resources.LanguageDisplayName_Chinese;
-				case DALNETRA.DALNETRALanguage.Klingon:
+				case DALNETRA.DALNETRALanguage.kULKlingon:
 					return Properties.Resources.LanguageDisplayName_Klingon;
+				case DALNETRA.DALNETRALanguage.kULAmericanEnglish:
+					return Properties.Resources.LanguageDisplayName_AmericanEnglish;
+				case DALNETRA.DALNETRALanguage.kULBritishEnglish:
+					return Properties.Resources.LanguageDisplayName_BritishEnglish;
+				case DALNETRA.DALNETRALanguage.kULJapanese:
+					return Properties.Resources.LanguageDisplayName_Japanese;
+				case DALNETRA.DALNETRALanguage.kULKorean:
+					return Properties.Resources.LanguageDisplayName_Korean;
+				case DALNETRA.DALNETRALanguage.kULArabic:
+					return Properties.Resources.LanguageDisplayName_Arabic;
 				default:
 					throw new System.Exception(language.ToString() + " doesn't have a DisplayableName.");
 			}
@@ -45,36 +55,46 @@ namespace raltetia
 		{
 			switch (language)
 			{
-				case DALNETRA.DALNETRALanguage.German:
+				case DALNETRA.DALNETRALanguage.kULGerman:
 					return "de";
-				case DALNETRA.DALNETRALanguage.English:
+				case DALNETRA.DALNETRALanguage.kULEnglish:
 					return "en";
-				case DALNETRA.DALNETRALanguage.Spanish:
+				case DALNETRA.DALNETRALanguage.kULSpanish:
 					return "es";
-				case DALNETRA.DALNETRALanguage.French:
+				case DALNETRA.DALNETRALanguage.kULFrench:
 					return "fr";
-				case DALNETRA.DALNETRALanguage.Portuguese:
+				case DALNETRA.DALNETRALanguage.kULPortuguese:
 					return "pt";
-				case DALNETRA.DALNETRALanguage.Italian:
+				case DALNETRA.DALNETRALanguage.kULItalian:
 					return "it";
-				case DALNETRA.DALNETRALanguage.Norwegian:
+				case DALNETRA.DALNETRALanguage.kULNorwegian:
 					return "no";
-				case DALNETRA.DALNETRALanguage.Latin:
+				case DALNETRA.DALNETRALanguage.kULLatin:
 					return "la";
-				case DALNETRA.DALNETRALanguage.Dutch:
+				case DALNETRA.DALNETRALanguage.kULDutch:
 					return "nl";
-				case DALNETRA.DALNETRALanguage.Polish:
+				case DALNETRA.DALNETRALanguage.kULPolish:
 					return "pl";
-				case DALNETRA.DALNETRALanguage.Russian:
+				case DALNETRA.DALNETRALanguage.kULRussian:
 					return "ru";
-				case DALNETRA.DALNETRALanguage.Esperanto:
+				case DALNETRA.DALNETRALanguage.kULEsperanto:
 					return "eo";
-				case DALNETRA.DALNETRALanguage.Chinese:
+				case DALNETRA.DALNETRALanguage.kULChinese:
 					return "zh";
-				case DALNETRA.DALNETRALanguage.Klingon:
+				case DALNETRA.DALNETRALanguage.kULKlingon:
 					return "tlh";
-				case DALNETRA.DALNETRALanguage.Haitian:
+				case DALNETRA.DALNETRALanguage.kULHaitian:
 					return "ht";
+				case DALNETRA.DALNETRALanguage.kULAmericanEnglish:
+					return "en-US";
+				case DALNETRA.DALNETRALanguage.kULBritishEnglish:
+					return "en-GB";
+				case DALNETRA.DALNETRALanguage.kULJapanese:
+					return "ja";
+				case DALNETRA.DALNETRALanguage.kULKorean:
+					return "ko";
+				case DALNETRA.DALNETRALanguage.kULArabic:
+					return "ar";
 				default:
 					throw new System.Exception("Language not supported by this method.");
 			}

@@ -7,6 +7,29 @@ using raltetia;
 
 namespace raltetia
 {
+    /// <summary>
+    /// The frame margins DwmExtendFrameIntoClientArea takes, in pixels.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct MARGINS
+    {
+        public int cxLeftWidth;
+        public int cxRightWidth;
+        public int cyTopHeight;
+        public int cyBottomHeight;
+
+        /// <summary>
+        /// Takes the margins from a Thickness.
+        /// </summary>
+        public MARGINS(Thickness t)
+        {
+            cxLeftWidth = (int)t.Left;
+            cxRightWidth = (int)t.Right;
+            cyTopHeight = (int)t.Top;
+            cyBottomHeight = (int)t.Bottom;
+        }
+    }
+
     public class GlassHelper
     {
         [DllImport("dwmapi.dll", PreserveSig = false)]

@@ -14,7 +14,6 @@ using raltetia.Tools;
 using raltetia.IPC;
 using raltetia.Manual;
 using raltetia.Updater;
-using dalnetra;
 using Microsoft.Win32;
 
 namespace raltetia

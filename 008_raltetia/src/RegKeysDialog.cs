@@ -56,9 +56,9 @@ namespace raltetia
 
         private void moreDictionariesButton_Click(object sender, RoutedEventArgs e)
         {
-            // Opens the shop-version check without prompting for a result, then closes this
+            // Opens the dictionary download check (not the launch check), then closes this
             // dialog.
-            UpdateChecker updateChecker = new UpdateChecker(promptsResult: false, getShopVersion: true);
+            UpdateChecker updateChecker = new UpdateChecker(false, true);
             updateChecker.Show();
             this.Close();
         }

@@ -3,14 +3,10 @@ using System.Globalization;
 
 namespace raltetia
 {
-    public delegate void InterfaceLanguageDidChangeHandler(Object sender, InterfaceLangaugeChangedEventArgs e);
-
     public class InterfaceLangaugeChangedEventArgs : EventArgs
     {
         public CultureInfo Culture { get; set; }
     }
-
-    public delegate void ProductWasRegisteredHandler(Object sender, ProductWasRegisteredEventArgs e);
 
     public class ProductWasRegisteredEventArgs : EventArgs {}
 

@@ -6,15 +6,10 @@ using System.Windows;
 using System.Windows.Controls;
 using raltetia.Tools;
 using System.IO;
-using raltetia.Lattices.Navigator;
-using raltetia.Lattices;
-using raltetia.Lattices.Viz;
 using System.Collections.ObjectModel;
 using Microsoft.Win32;
-using raltetia.MorphRules;
 using System.Resources;
 using raltetia.Updater;
-using raltetia.Macros;
 
 namespace raltetia
 {
@@ -59,7 +54,7 @@ namespace raltetia
 				Assembly assembly = null;
 				try
 				{
-					assembly = Assembly.LoadFile(fileInfo.FullName);	// load the assembly at fileInfo
+					assembly = Assembly.LoadFrom(fileInfo.FullName);	// load the assembly at fileInfo (load-from context, as the resolve handler does)
 				}
 				catch (Exception)
 				{
@@ -68,7 +63,7 @@ namespace raltetia
 				{
 					String assemblyName = assembly.GetName().Name;
 					bool isLanguagePairAvailable = false;
-					if ((assemblyName.Equals("ULKlingonDissector")) && (!AltaLor.DataManager.isLanguagePairAvailable(DALNETRA.DALNETRALanguage.AMERICAN_ENGLISH, DALNETRA.DALNETRALanguage.KLINGON, ref isLanguagePairAvailable)))
+					if ((assemblyName.Equals("ULKlingonDissector")) && (!AltaLor.DataManager.isLanguagePairAvailable(DALNETRA.DALNETRALanguage.kULAmericanEnglish, DALNETRA.DALNETRALanguage.kULKlingon, ref isLanguagePairAvailable)))
 						continue;
 					Version currentVersion = assembly.GetName().Version;
 					if (AltaLor.ToolVersions.ContainsKey(assemblyName))

@@ -27,4 +27,19 @@ namespace ULWordHuntTool {
 
     }
 
+    /// <summary>
+    /// Handles a click on a word in the results.
+    /// </summary>
+    public delegate void UserClickedAWordHandler(object sender, UserClickedAWordArgs e);
+
+    /// <summary>
+    /// Handles a right click in the results.
+    /// </summary>
+    public delegate void UserRightClickedHandler(object sender, UserRightClickedArgs e);
+
+    /// <summary>
+    /// Handles a change of one of the page's search options.
+    /// </summary>
+    public delegate void SearchPrefsCheckboxChangedHandler(object sender, EventArgs e);
+
 }

@@ -15,7 +15,6 @@ using System.Windows.Navigation;
 using System.IO;
 using System.ComponentModel;
 using DALNETRA;
-using mshtml;
 
 using raltetia;
 using raltetia.Tools;
@@ -254,8 +253,7 @@ namespace ULWordHuntTool
 
         void webBrowserFocusCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            HTMLDocumentClass d = (HTMLDocumentClass) webBrowser.Document;
-            if (d != null)
+            if (webBrowser.Document != null)
             {
                 // The handler is attached only when a document exists. Ctrl+H reloads the home
                 // page, then repeats the search and moves keyboard focus into the browser.
@@ -400,8 +398,8 @@ namespace ULWordHuntTool
 
             // This flag picks the home page file used by NavigateToWebHome below, so it has to be
             // set before navigating.
-            if ((languageChooser.SelectedItem as ULModuleInfo).SearchLanguage == DALNETRALanguage.DALNETRALanguageKlingon ||
-                (languageChooser.SelectedItem as ULModuleInfo).TranslationLanguage == DALNETRALanguage.DALNETRALanguageKlingon)
+            if ((languageChooser.SelectedItem as ULModuleInfo).SearchLanguage == DALNETRALanguage.kULKlingon ||
+                (languageChooser.SelectedItem as ULModuleInfo).TranslationLanguage == DALNETRALanguage.kULKlingon)
             {
                 AltaLor.KlingonIsLastUsedWordHuntDictionary = true;
             }
@@ -544,7 +542,7 @@ namespace ULWordHuntTool
         {
             // At the limit, the selection wraps to the first entry. Changing SelectedIndex raises
             // SelectionChanged, which reloads the page and searches.
-            if (languageChooser.SelectedIndex < (languageChooser.Items.Count) - 2)
+            if (languageChooser.SelectedIndex < (languageChooser.Items.Count) - 1)
             {
                 languageChooser.SelectedIndex += 1;
             }

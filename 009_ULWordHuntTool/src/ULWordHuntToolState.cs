@@ -101,7 +101,7 @@ namespace ULWordHuntTool {
         public override void Replay(NavigationService navigationService, NavigationMode mode) {
             // Module must be non-null here; a state built by the parameterless constructor would
             // throw on replay.
-            if (this.Module.SearchLanguage == DALNETRALanguage.LK_Klingon || this.Module.TranslationLanguage == DALNETRALanguage.LK_Klingon) {
+            if (this.Module.SearchLanguage == DALNETRALanguage.kULKlingon || this.Module.TranslationLanguage == DALNETRALanguage.kULKlingon) {
                 AltaLor.KlingonIsLastUsedWordHuntDictionary = true;
             } else {
                 AltaLor.KlingonIsLastUsedWordHuntDictionary = false;

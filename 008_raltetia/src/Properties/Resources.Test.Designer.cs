@@ -635,6 +635,36 @@ namespace raltetia.Properties {
             }
         }
         
+        public static string LanguageDisplayName_AmericanEnglish {
+            get {
+                return ResourceManager.GetString("LanguageDisplayName_AmericanEnglish", resourceCulture);
+            }
+        }
+        
+        public static string LanguageDisplayName_BritishEnglish {
+            get {
+                return ResourceManager.GetString("LanguageDisplayName_BritishEnglish", resourceCulture);
+            }
+        }
+        
+        public static string LanguageDisplayName_Japanese {
+            get {
+                return ResourceManager.GetString("LanguageDisplayName_Japanese", resourceCulture);
+            }
+        }
+        
+        public static string LanguageDisplayName_Korean {
+            get {
+                return ResourceManager.GetString("LanguageDisplayName_Korean", resourceCulture);
+            }
+        }
+        
+        public static string LanguageDisplayName_Arabic {
+            get {
+                return ResourceManager.GetString("LanguageDisplayName_Arabic", resourceCulture);
+            }
+        }
+        
         public static string laterButton {
             get {
                 return ResourceManager.GetString("laterButton", resourceCulture);

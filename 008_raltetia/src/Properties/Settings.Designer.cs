@@ -10,5 +10,29 @@ namespace raltetia.Properties {
                 return defaultInstance;
             }
         }
+        
+        /// <summary>
+        /// Base address of the update feeds (datasets.xml, Updates/WinAppUpdates.xml).
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://updates.example/windows7/")]
+        public string UpdateBaseAddress {
+            get {
+                return ((string)(this["UpdateBaseAddress"]));
+            }
+        }
+        
+        /// <summary>
+        /// Base address of the beta update feeds, used in beta mode.
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://dev.updates.example/windows7/")]
+        public string BetaUpdateBaseAddress {
+            get {
+                return ((string)(this["BetaUpdateBaseAddress"]));
+            }
+        }
     }
 }

@@ -93,15 +93,15 @@ namespace raltetia.Tools
         {
             get
             {
-                if (Product == DALNETRAProduct.kULCEDLiteProduct || Product == DALNETRAProduct.kULCEDProduct || Product == DALNETRAProduct.kULCEDProProduct || Product == DALNETRAProduct.kULCobuildAdvancedProduct || Product == DALNETRAProduct.kULCobuildProduct || Product == DALNETRAProduct.kULCollinsProduct || Product == DALNETRAProduct.kULConciseProduct)
+                if (Product == DALNETRAProduct.kULCEDLiteProduct || Product == DALNETRAProduct.kULCEDProduct || Product == DALNETRAProduct.kULCEDProProduct || Product == DALNETRAProduct.kULDranoroAdvancedProduct || Product == DALNETRAProduct.kULDranoroProduct || Product == DALNETRAProduct.kULCollinsProduct || Product == DALNETRAProduct.kULConciseProduct)
                 {
                     return Path.Combine(AltaLor.SupportFilesDirectoryPath, @"ObneTro\ULDictionaryCollins.png");
                 }
-                else if (Product == DALNETRAProduct.kULUltralinguaProduct || Product == DALNETRAProduct.kULMedicalProduct)
+                else if (Product == DALNETRAProduct.kULValdavanProduct || Product == DALNETRAProduct.kULMedicalProduct)
                 {
                     return Path.Combine(AltaLor.SupportFilesDirectoryPath, @"ObneTro\ULDictionaryUltralingua.png");
                 }
-                else if(Product == DALNETRAProduct.kULLarousseGeneralProduct || Product == DALNETRAProduct.kULLarousseManualProduct)
+                else if(Product == DALNETRAProduct.kULRenmelixGeneralProduct || Product == DALNETRAProduct.kULRenmelixManualProduct)
                 {
                     return Path.Combine(AltaLor.SupportFilesDirectoryPath, @"ObneTro\VOX_tiny.png");
                 }
@@ -137,7 +137,7 @@ namespace raltetia.Tools
                         throw new Exception("Can't determine DisplayText for " + ToString());
                     }
                 }
-                else if(Product == DALNETRAProduct.kULLarousseManualProduct)
+                else if(Product == DALNETRAProduct.kULRenmelixManualProduct)
                 {
                     if (IsReversible)
                     {
@@ -152,7 +152,7 @@ namespace raltetia.Tools
                         throw new Exception("Can't determine DisplayText for " + ToString());
                     }
                 }
-                else if (Product == DALNETRAProduct.kULLarousseGeneralProduct)
+                else if (Product == DALNETRAProduct.kULRenmelixGeneralProduct)
                 {
                     if (IsReversible)
                     {
@@ -405,7 +405,7 @@ namespace raltetia.Tools
                     return AltaLor.CollinsFullProductCodes[searchLanguage][translationLanguage];
                 }
             }
-            else if (Product == DALNETRAProduct.kULUltralinguaProduct)
+            else if (Product == DALNETRAProduct.kULValdavanProduct)
             {
                 if (atLeastOneModuleRegistered)
                 {
@@ -427,7 +427,7 @@ namespace raltetia.Tools
                     return AltaLor.ULMedFullProductCodes[searchLanguage][translationLanguage];
                 }
             }
-            else if (Product == DALNETRAProduct.kULLarousseGeneralProduct)
+            else if (Product == DALNETRAProduct.kULRenmelixGeneralProduct)
             {
                 if (atLeastOneModuleRegistered)
                 {
@@ -438,7 +438,7 @@ namespace raltetia.Tools
                     return AltaLor.LarousseGeneralFullProductCodes[searchLanguage][translationLanguage];
                 }
             }
-            else if (Product == DALNETRAProduct.kULLarousseManualProduct)
+            else if (Product == DALNETRAProduct.kULRenmelixManualProduct)
             {
                 if (atLeastOneModuleRegistered)
                 {

@@ -103,22 +103,22 @@ namespace raltetia.Updater
             {
                 if (AltaLor.IsInBetaMode)
                 {
-                    location = "http://dev.updates.example/windows7/datasets.xml";
+                    location = Settings.Default.BetaUpdateBaseAddress + "datasets.xml";
                 }
                 else
                 {
-                    location = "http://updates.example/windows7/datasets.xml";
+                    location = Settings.Default.UpdateBaseAddress + "datasets.xml";
                 }
             }
             else
             {
                 if (AltaLor.IsInBetaMode)
                 {
-                    location = "http://dev.updates.example/windows7/Updates/WinAppUpdates.xml";
+                    location = Settings.Default.BetaUpdateBaseAddress + "Updates/WinAppUpdates.xml";
                 }
                 else
                 {
-                    location = "http://updates.example/windows7/Updates/WinAppUpdates.xml";
+                    location = Settings.Default.UpdateBaseAddress + "Updates/WinAppUpdates.xml";
                 }
             }
             Uri uri = new Uri(location);

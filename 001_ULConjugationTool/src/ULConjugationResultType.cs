@@ -1,0 +1,13 @@
+namespace ULConjugationTool
+{
+    /// <summary>
+    /// What a conjugation search found.
+    /// </summary>
+    public enum ULConjugationResultType
+    {
+        Unknown,
+        Miss,
+        ExactMatch,
+        MultipleMatch
+    }
+}
