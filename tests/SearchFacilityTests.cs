@@ -45,7 +45,7 @@ namespace Suite.Tests
         private static int Hunt(DALNETRADataManager dm, string text, bool? wholeWords, bool? ignoreAccents, bool? ignoreCaps)
         {
             BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
-            return ULWordHuntToolSearchFacility.PerformSearch(worker, dm, text, FrenchEnglish, wholeWords, ignoreAccents, ignoreCaps);
+            return ULWordHuntToolSearchFacility.PerformRegexSearch(worker, dm, text, FrenchEnglish, wholeWords, ignoreAccents, ignoreCaps);
         }
 
         [Fact]
@@ -67,7 +67,7 @@ namespace Suite.Tests
             BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
             string chunk = null;
             worker.ProgressChanged += (s, e) => { chunk = (string)e.UserState; worker.CancelAsync(); };
-            Assert.Equal(1, ULWordHuntToolSearchFacility.PerformSearch(worker, dm, "chat", FrenchEnglish, false, null, null));
+            Assert.Equal(1, ULWordHuntToolSearchFacility.PerformRegexSearch(worker, dm, "chat", FrenchEnglish, false, null, null));
             Assert.Contains("<span class=\"w\">chat</span>", chunk);
         }
     }

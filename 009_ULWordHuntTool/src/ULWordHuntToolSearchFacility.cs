@@ -17,14 +17,15 @@ namespace ULWordHuntTool {
         /// reports each term's XHTML with ReportProgress; returns the number of terms reported.
         /// </summary>
         public static int PerformSearch(BackgroundWorker worker, ULWordHuntToolState state) {
-            return PerformSearch(worker, AltaLor.DataManager, state.SearchText, state.Module, state.WholeWordsOnly, state.IgnoreAccents, state.IgnoreCapitalization);
+            return PerformRegexSearch(worker, AltaLor.DataManager, state.SearchText, state.Module, state.WholeWordsOnly, state.IgnoreAccents, state.IgnoreCapitalization);
         }
 
         /// <summary>
-        /// The search of PerformSearch in the given data manager; a null option keeps the engine's
-        /// default. Stops when the worker's cancellation is pending.
+        /// The search of PerformSearch in the given data manager (a name of its own, so that calling it
+        /// loads no WPF type); a null option keeps the engine's default. Stops when the worker's
+        /// cancellation is pending.
         /// </summary>
-        public static int PerformSearch(BackgroundWorker worker, DALNETRADataManager dataManager, string text, ULModuleInfo module,
+        public static int PerformRegexSearch(BackgroundWorker worker, DALNETRADataManager dataManager, string text, ULModuleInfo module,
             bool? wholeWordsOnly, bool? ignoreAccents, bool? ignoreCapitalization) {
             DALNETRASearchOptions options = new DALNETRASearchOptions();
             options.mSearchType = DALNETRASearchType.kULRegexSearch;
