@@ -44,7 +44,6 @@ namespace ULWordHuntTool {
             using (DALNETRADMIterator iterator = new DALNETRADMIterator()) {
                 translator.search(text, module.SearchLanguage, module.TranslationLanguage, module.Product, options, iterator);
                 rendererOptions.setAddWordMarks(true);
-                rendererOptions.setUseRegexDisplay(true);
                 uint span = Math.Max(1u, iterator.getMaxPosition() - iterator.getMinPosition());
                 while (!iterator.isAtEnd() && !worker.CancellationPending) {
                     string html = translator.renderCurrentTerm(iterator, rendererOptions);

@@ -128,9 +128,15 @@ internal class ULDataManagerState
 	{
 		string[] f = s.Split('|');
 		DateTime first;
+		DateTime known;
 		if (f.Length == 5 && f[0] == "trial" && DateTime.TryParseExact(f[4], "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out first))
 		{
-			FirstUse[f[1] + "|" + f[2] + "|" + f[3]] = first;
+			// The earliest first use counts, so a later record never restarts a trial.
+			string key = f[1] + "|" + f[2] + "|" + f[3];
+			if (!FirstUse.TryGetValue(key, out known) || first < known)
+			{
+				FirstUse[key] = first;
+			}
 		}
 		else if (!OtherKeyStrings.Contains(s))
 		{
