@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -301,7 +300,8 @@ internal class ULTranslatorState
 	/// <summary>
 	/// Stemmed search: headwords equal to the text or starting with it (equal ones first), then the
 	/// headwords its stems reach. Regex search: every term whose headword (and, if asked, definitions)
-	/// matches. Returns the number of terms found.
+	/// matches (.NET regular expressions, with or without the POSIX flag). Returns the number of
+	/// terms found.
 	/// </summary>
 	public int Search(string text, ULLanguage lang1, ULLanguage lang2, uint product, int searchType, bool caseSensitive, bool wholeWords, bool ignoreAccents, bool inDefinitions, ULIteratorState it)
 	{
@@ -368,13 +368,26 @@ internal class ULTranslatorState
 		return it.Hits.Count;
 	}
 
+	private static string Encode(string text)
+	{
+		return text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;").Replace("\"", "&quot;");
+	}
+
+	/// <summary>The text escaped, each word in a span of the class when marks are on.</summary>
 	private static string Marked(string text, string cssClass, bool marks)
 	{
 		if (!marks)
 		{
-			return WebUtility.HtmlEncode(text);
+			return Encode(text);
 		}
-		return Regex.Replace(WebUtility.HtmlEncode(text), @"[\p{L}\p{M}\p{N}'\-]+", m => "<span class=\"" + cssClass + "\">" + m.Value + "</span>");
+		StringBuilder sb = new StringBuilder();
+		int last = 0;
+		foreach (Match m in Regex.Matches(text, @"[\p{L}\p{M}\p{N}'\-]+"))
+		{
+			sb.Append(Encode(text.Substring(last, m.Index - last)) + "<span class=\"" + cssClass + "\">" + m.Value + "</span>");
+			last = m.Index + m.Length;
+		}
+		return sb.Append(Encode(text.Substring(last))).ToString();
 	}
 
 	/// <summary>One term as XHTML; definitions of user additions carry their term and 1-based definition ids.</summary>
@@ -385,7 +398,7 @@ internal class ULTranslatorState
 		sb.Append("<div class=\"term\"><span class=\"hw\">" + Marked(t.Headword, "w", marks) + "</span>");
 		if (t.PartOfSpeech.Length > 0)
 		{
-			sb.Append(" <span class=\"pos\">" + WebUtility.HtmlEncode(t.PartOfSpeech) + "</span>");
+			sb.Append(" <span class=\"pos\">" + Encode(t.PartOfSpeech) + "</span>");
 		}
 		sb.Append("<ol>");
 		for (int i = 0; i < t.Definitions.Count; i++)
@@ -394,7 +407,7 @@ internal class ULTranslatorState
 			sb.Append("<li>" + Marked(d.Text, "dW", marks));
 			if (d.PartOfSpeech.Length > 0)
 			{
-				sb.Append(" <span class=\"pos\">" + WebUtility.HtmlEncode(d.PartOfSpeech) + "</span>");
+				sb.Append(" <span class=\"pos\">" + Encode(d.PartOfSpeech) + "</span>");
 			}
 			if (termIds && t.Module.Additions)
 			{
@@ -406,7 +419,7 @@ internal class ULTranslatorState
 		sb.Append("</ol>");
 		foreach (KeyValuePair<int, string> section in t.Sections)
 		{
-			sb.Append("<div class=\"sec\"><span class=\"lbl\">" + WebUtility.HtmlEncode(DataManager.RendererStrings[section.Key] ?? "") + "</span> " + Marked(section.Value, "w", marks) + "</div>");
+			sb.Append("<div class=\"sec\"><span class=\"lbl\">" + Encode(DataManager.RendererStrings[section.Key] ?? "") + "</span> " + Marked(section.Value, "w", marks) + "</div>");
 		}
 		sb.Append("</div>");
 		return sb.ToString();
@@ -427,7 +440,7 @@ internal class ULTranslatorState
 		}
 		if (sb.Length == 0 && !string.IsNullOrEmpty(DataManager.RendererStrings[0]))
 		{
-			sb.Append("<div class=\"empty\">" + WebUtility.HtmlEncode(DataManager.RendererStrings[0]) + "</div>");
+			sb.Append("<div class=\"empty\">" + Encode(DataManager.RendererStrings[0]) + "</div>");
 		}
 		return sb.ToString();
 	}

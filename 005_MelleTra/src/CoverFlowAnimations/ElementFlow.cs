@@ -17,7 +17,7 @@ namespace MelleTra.CoverFlowAnimations {
     public class ElementFlow : Panel {
         private static readonly Size CardSize = new Size(400, 300);
         private static readonly TimeSpan MoveDuration = TimeSpan.FromSeconds(0.3);
-        private static readonly MeshGeometry3D CardMesh = new MeshGeometry3D {
+        private MeshGeometry3D cardMesh = new MeshGeometry3D {
             Positions = Point3DCollection.Parse("-1,0.75,0 -1,-0.75,0 1,-0.75,0 1,0.75,0"),
             TriangleIndices = Int32Collection.Parse("0 1 2 0 2 3"),
             TextureCoordinates = PointCollection.Parse("0,0 0,1 1,1 1,0")
@@ -187,7 +187,7 @@ namespace MelleTra.CoverFlowAnimations {
             foreach (FlashcardListBoxItem card in InternalChildren) {
                 cardBacks.Add(card.CardBack);
                 AddVisualChild(card.CardBack);
-                GeometryModel3D model = new GeometryModel3D(CardMesh, new DiffuseMaterial(new VisualBrush(card)));
+                GeometryModel3D model = new GeometryModel3D(cardMesh, new DiffuseMaterial(new VisualBrush(card)));
                 model.BackMaterial = new DiffuseMaterial(new VisualBrush(card.CardBack) { RelativeTransform = new ScaleTransform(1, -1, 0.5, 0.5) });
                 Transform3DGroup transform = new Transform3DGroup();
                 transform.Children.Add(new RotateTransform3D(new AxisAngleRotation3D(new Vector3D(1, 0, 0), 0)));
