@@ -17,11 +17,6 @@ namespace MelleTra.CoverFlowAnimations {
     public class ElementFlow : Panel {
         private static readonly Size CardSize = new Size(400, 300);
         private static readonly TimeSpan MoveDuration = TimeSpan.FromSeconds(0.3);
-        private MeshGeometry3D cardMesh = new MeshGeometry3D {
-            Positions = Point3DCollection.Parse("-1,0.75,0 -1,-0.75,0 1,-0.75,0 1,0.75,0"),
-            TriangleIndices = Int32Collection.Parse("0 1 2 0 2 3"),
-            TextureCoordinates = PointCollection.Parse("0,0 0,1 1,1 1,0")
-        };
 
         public static readonly DependencyProperty FrontItemGapProperty = DependencyProperty.Register(
             "FrontItemGap", typeof(double), typeof(ElementFlow), new PropertyMetadata(6.0, OnLayoutChanged));
@@ -43,6 +38,11 @@ namespace MelleTra.CoverFlowAnimations {
 
         private Viewport3D viewport = new Viewport3D();
         private ModelVisual3D cardModels = new ModelVisual3D();
+        private MeshGeometry3D cardMesh = new MeshGeometry3D {
+            Positions = Point3DCollection.Parse("-1,0.75,0 -1,-0.75,0 1,-0.75,0 1,0.75,0"),
+            TriangleIndices = Int32Collection.Parse("0 1 2 0 2 3"),
+            TextureCoordinates = PointCollection.Parse("0,0 0,1 1,1 1,0")
+        };
         private List<FrameworkElement> cardBacks = new List<FrameworkElement>();
         private bool cardsChanged;
         private ViewStateBase currentView;
@@ -59,6 +59,7 @@ namespace MelleTra.CoverFlowAnimations {
 
         public ElementFlow() {
             Focusable = true;
+            FocusVisualStyle = null;
             viewport.Camera = new PerspectiveCamera(new Point3D(0, 0, 8), new Vector3D(0, 0, -1), new Vector3D(0, 1, 0), 60);
             viewport.Children.Add(new ModelVisual3D { Content = new AmbientLight(Colors.White) });
             viewport.Children.Add(cardModels);
