@@ -244,36 +244,5 @@ namespace MelleTra.CoverFlowAnimations {
             viewport.Arrange(new Rect(finalSize));
             return finalSize;
         }
-
-        /// <summary>
-        /// The arrow keys step as the display's arrow buttons do: the selected card's front, its
-        /// back, then the next card's front.
-        /// </summary>
-        protected override void OnKeyDown(KeyEventArgs e) {
-            if (e.Key == Key.Right && (IsSelectedCardFrontForward || SelectedIndex < InternalChildren.Count - 1)) {
-                bool frontForward = IsSelectedCardFrontForward;
-                FlipCard();
-                IsSelectedCardFrontForward = !frontForward;
-                if (!frontForward) {
-                    SelectedIndex++;
-                }
-                e.Handled = true;
-            }
-            else if (e.Key == Key.Left && (!IsSelectedCardFrontForward || SelectedIndex > 0)) {
-                if (IsSelectedCardFrontForward) {
-                    SelectedIndex--;
-                    MovingLeftBeforeCardRealized = true;
-                    FlipCard();
-                    MovingLeftBeforeCardRealized = false;
-                    IsSelectedCardFrontForward = false;
-                }
-                else {
-                    FlipCard();
-                    IsSelectedCardFrontForward = true;
-                }
-                e.Handled = true;
-            }
-            base.OnKeyDown(e);
-        }
     }
 }
