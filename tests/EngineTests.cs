@@ -103,6 +103,14 @@ namespace Suite.Tests
         }
 
         [Fact]
+        public void AdditionWithALineBreakLoadsAgain()
+        {
+            string dir = SampleEngine.TempDirectory();
+            Assert.True(SampleEngine.Create().addTerm("dog", "noun", 3, "chien\r\nde garde", "nm", 3, En, Fr, DALNETRAProduct.kULValdavanProduct, dir));
+            Assert.Equal(0, SampleEngine.Create().addDictionaryModule(Path.Combine(dir, "English-French-additions.uld")));
+        }
+
+        [Fact]
         public void AutoCompleteGivesTheFirstDefinitionOfTheExactHeadword()
         {
             DALNETRADataManager dm = SampleEngine.Create();
@@ -116,6 +124,7 @@ namespace Suite.Tests
             DALNETRADataManager dm = SampleEngine.Create();
             Assert.True(dm.isConjugationLanguageAvailable(Fr));
             Assert.Equal(new[] { "parler" }, dm.getMatchingVerbs(Fr, "parlons", false, 20, true, true));
+            Assert.Equal(new[] { "be", "", "become" }, dm.getMatchingVerbs(En, "be", false, 20, true, true));
             DALNETRAVerb verb;
             Assert.True(dm.getVerb(Fr, "parler", out verb));
             int[] tenses = dm.getTenses(Fr, verb, false);

@@ -96,7 +96,8 @@ internal class ULModuleData
 			sb.Append("term | " + ULLoader.Name(t.Language) + " | " + t.Headword + " | " + t.PartOfSpeech + " | " + t.Rank + "\n");
 			foreach (ULDefData d in t.Definitions)
 			{
-				sb.Append("def | " + d.Text + " | " + d.PartOfSpeech + " | " + d.Rank + "\n");
+				// One record a line: a line break typed in a definition is written as a space.
+				sb.Append("def | " + d.Text.Replace("\r\n", " ").Replace('\n', ' ') + " | " + d.PartOfSpeech + " | " + d.Rank + "\n");
 			}
 		}
 		File.WriteAllText(Path, sb.ToString(), Encoding.UTF8);

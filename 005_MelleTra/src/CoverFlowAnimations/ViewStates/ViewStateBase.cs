@@ -59,11 +59,13 @@ namespace MelleTra.CoverFlowAnimations.ViewStates {
         }
 
         /// <summary>
-        /// A zero duration sets the value at once, as while the display animates the gaps.
+        /// A zero duration sets the value at once, as while the display animates the gaps; else the
+        /// animation runs from the value shown now, which SetValue alone would skip.
         /// </summary>
         private static void Animate(Animatable target, DependencyProperty property, double value, TimeSpan duration) {
+            double from = (double)target.GetValue(property);
             target.SetValue(property, value);
-            target.BeginAnimation(property, duration == TimeSpan.Zero ? null : new DoubleAnimation(value, duration));
+            target.BeginAnimation(property, duration == TimeSpan.Zero ? null : new DoubleAnimation(from, value, duration));
         }
     }
 }
