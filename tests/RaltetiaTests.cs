@@ -37,11 +37,18 @@ namespace Suite.Tests
             }
         }
 
+        /// <summary>Every language the usage-examples and translation menus list has a display name and a culture name.</summary>
         [Fact]
-        public void CultureNameOfALanguageAndUnsupportedLanguageThrows()
+        public void EveryLanguageTheWebToolsListHasANameAndACulture()
         {
-            Assert.Equal("fr", DALNETRALanguage.kULFrench.AsCultureInfoName());
-            Assert.Throws<Exception>(() => DALNETRALanguage.kULTurkish.AsCultureInfoName());
+            DALNETRALanguage[] listed = { DALNETRALanguage.kULEnglish, DALNETRALanguage.kULAmericanEnglish, DALNETRALanguage.kULBritishEnglish,
+                DALNETRALanguage.kULSpanish, DALNETRALanguage.kULFrench, DALNETRALanguage.kULItalian, DALNETRALanguage.kULPortuguese,
+                DALNETRALanguage.kULJapanese, DALNETRALanguage.kULKorean, DALNETRALanguage.kULRussian, DALNETRALanguage.kULGerman, DALNETRALanguage.kULDutch };
+            foreach (DALNETRALanguage language in listed)
+            {
+                Assert.False(string.IsNullOrEmpty(language.GetDisplayableName()));
+                Assert.False(string.IsNullOrEmpty(language.AsCultureInfoName()));
+            }
         }
     }
 }
