@@ -1661,6 +1661,7 @@ namespace raltetia
             // GetToolBox is not null-checked here. A null toolbox throws NullReferenceException.
             ULWPFToolAgent tool = mainForm.GetToolBox().GetAgentWithName("ObneTroAgent");
             AltaLor.NavigateToToolsHomepage(tool, (object)null, dictArgs);
+            mainForm.syncToolboxSelection();
         }
 
         public static void ActivateMainWindow()
