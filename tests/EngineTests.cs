@@ -132,7 +132,7 @@ namespace Suite.Tests
             Assert.Equal("Present", dm.getTenseName(Fr, tenses[0]));
             Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, dm.getPersons(Fr, verb, tenses[0]));
             Assert.Equal("nous\tparlons", dm.getConjugationDisplayText(Fr, verb, '\t', tenses[0], 4));
-            Assert.Equal("parlé", dm.getConjugationDisplayText(Fr, verb, '\t', 6, dm.getPersons(Fr, verb, 6)[0]));
+            Assert.Equal("\tparlé", dm.getConjugationDisplayText(Fr, verb, '\t', 6, dm.getPersons(Fr, verb, 6)[0]));
         }
 
         [Fact]
@@ -165,6 +165,7 @@ namespace Suite.Tests
             }
             dm.useProduct(En, Fr, DALNETRAProduct.kULValdavanProduct, today.Year, today.Month, today.Day);
             Assert.True(dm.isExpired(Fr, En, DALNETRAProduct.kULValdavanProduct));
+            Assert.Equal("", dm.autoCompleteFlashcard("cat", En, Fr, DALNETRAProduct.kULValdavanProduct));
             Assert.Equal(0u, dm.daysLeft(En, Fr, DALNETRAProduct.kULValdavanProduct));
         }
     }

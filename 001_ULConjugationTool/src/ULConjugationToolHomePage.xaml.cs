@@ -824,8 +824,8 @@ namespace ULConjugationTool
             {
                 string resultString = secondKvp.Value;
 
-                // Each entry is "person<TAB>form", which becomes <dt>person</dt><dd>form</dd>. An
-                // entry without the delimiter leaves the <dt> with no matching closing tag.
+                // Each entry is "person<TAB>form", which becomes <dt>person</dt><dd>form</dd>. A
+                // form without person comes with an empty person, so it still lands in the <dd>.
                 String tempFormat = resultString.Replace(RESULTS_DELIMITER.ToString(), "</dt><dd>");
                 output.Append("<dt>");
                 output.Append(tempFormat);

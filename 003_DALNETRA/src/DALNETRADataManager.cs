@@ -172,11 +172,11 @@ namespace DALNETRA
 			{
 				return result;
 			}
-			byte* types = (byte*) Module1.@new((int) (count * ULModuleType.Size));
+			byte* types = (byte*) Module1.@new((int) (count * 56u));
 			Module1.vr(dataManager, productList, (ULModuleType*) types, count);
 			for (uint index = 0; index < count; index++)
 			{
-				ULModuleType* moduleType = (ULModuleType*) (types + index * ULModuleType.Size);
+				ULModuleType* moduleType = (ULModuleType*) (types + index * 56u);
 				result[index] = new DALNETRAModuleType(moduleType);
 				ULModuleType.destroy(moduleType);
 			}
@@ -255,7 +255,7 @@ namespace DALNETRA
 		[return:MarshalAs(UnmanagedType.U1)]
 		public unsafe bool submitRegistrationKey(string key, int year, int month, int day, DALNETRARegistrationInfo info)
 		{
-			ULRegistrationInfo* native = (ULRegistrationInfo*) MEMORY.operator_new(ULRegistrationInfo.Size);
+			ULRegistrationInfo* native = (ULRegistrationInfo*) MEMORY.operator_new(96u);
 			info.convertULRegistration(native);
 			ulstring* keyString = DALNETRAStringUtilities.newUlString(key);
 			bool result = Module1.wk(dataManager, keyString, (uint) year, (uint) month, (uint) day, native);
@@ -320,7 +320,8 @@ namespace DALNETRA
 		}
 
 		/// <summary>
-		/// The first definition of the exact headword text in lang1-lang2, or an empty string.
+		/// The first definition of the exact headword text in lang1-lang2, or an empty string (also
+		/// when that dictionary's trial has expired).
 		/// </summary>
 		public unsafe string autoCompleteFlashcard(string text, DALNETRALanguage lang1, DALNETRALanguage lang2, uint product)
 		{
@@ -402,7 +403,7 @@ namespace DALNETRA
 		}
 
 		/// <summary>
-		/// "person&lt;delimiter&gt;form" for the tense and person, or the form alone for person 0.
+		/// "person&lt;delimiter&gt;form" for the tense and person, with an empty person for person 0.
 		/// </summary>
 		public unsafe string getConjugationDisplayText(DALNETRALanguage lang, DALNETRAVerb verb, char delimiter, int tense, int person)
 		{

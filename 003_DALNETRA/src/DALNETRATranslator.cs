@@ -86,7 +86,7 @@ namespace DALNETRA
 		/// </summary>
 		public unsafe int search(string text, DALNETRALanguage lang1, DALNETRALanguage lang2, uint product, DALNETRASearchOptions options, DALNETRADMIterator iterator)
 		{
-			ULSearchOptions* nativeOptions = (ULSearchOptions*) MEMORY.operator_new(ULSearchOptions.Size);
+			ULSearchOptions* nativeOptions = (ULSearchOptions*) MEMORY.operator_new(248u);
 			options.convertULSearchOptions(nativeOptions);
 			ulstring* textString = DALNETRAStringUtilities.newUlString(text);
 			int result = Module1.zl(translator, textString, (ULLanguage) lang1, (ULLanguage) lang2, product, nativeOptions, iterator.mULDMIterator);

@@ -285,13 +285,14 @@ namespace MelleTra {
 			if (dragSourceItem != null) {
 				if ((e.Effects & DragDropEffects.Move) != 0 && dragSourceItem != dragTargetItem) {
 					// Cross-group move. The target group opens the slot first, while the source
-					// card still belongs to the old group, so the card does not shift itself. Only
-					// then does it change group and close its old gap.
+					// card still belongs to the old group, so the card does not shift itself. The
+					// card then closes its old gap while it is still among the old group's cards,
+					// and only then changes group.
 					if (dragSourceItem.Group != dragTargetItem.Group) {
 						ReorderGroup(dragInsertionIndex, -1, dragTargetItem.Group);
 						string oldDragSourceItemGroup = dragSourceItem.Group;
-						dragSourceItem.Group = dragTargetItem.Group;
 						ReorderGroup(-1, dragSourceItem.DisplayOrder, oldDragSourceItemGroup);
+						dragSourceItem.Group = dragTargetItem.Group;
 						dragSourceItem.DisplayOrder = dragInsertionIndex;
 					}
 					else {

@@ -8,18 +8,15 @@ using System.Windows.Navigation;
 using raltetia;
 using raltetia.Tools;
 
-namespace ULWordHuntTool
-{
+namespace ULWordHuntTool {
     /// <summary>
     /// The word hunt tool's agent; its state opens it by this class name.
     /// </summary>
-    public class ULWordHuntToolAgent : ULWPFToolAgent
-    {
+    public class ULWordHuntToolAgent : ULWPFToolAgent {
         /// <summary>
         /// Sets the names from the resources and follows interface language changes.
         /// </summary>
-        public ULWordHuntToolAgent()
-        {
+        public ULWordHuntToolAgent() {
             SetValue(DisplayNameProperty, ULWordHuntTool.Properties.Resources.DisplayName);
             SetValue(ToolGroupNameProperty, ULWordHuntTool.Properties.Resources.ToolGroupName);
 
@@ -29,10 +26,8 @@ namespace ULWordHuntTool
         /// <summary>
         /// Place of the tool in the toolbox.
         /// </summary>
-        public override int ToolGroupSortOrder
-        {
-            get
-            {
+        public override int ToolGroupSortOrder {
+            get {
                 return 40;
             }
         }
@@ -40,10 +35,8 @@ namespace ULWordHuntTool
         /// <summary>
         /// The tool's icon from SupportFiles.
         /// </summary>
-        public override BitmapImage Icon
-        {
-            get
-            {
+        public override BitmapImage Icon {
+            get {
                 var iconPath = Path.Combine(AltaLor.SupportFilesDirectoryPath, "ULWordHuntTool\\ULToolIconPowerSearch.png");
 
                 BitmapImage bitmapImage = new BitmapImage();
@@ -57,18 +50,15 @@ namespace ULWordHuntTool
         /// <summary>
         /// Opens the page with a state to replay, or blank.
         /// </summary>
-        public override Page GetHomePageWithArguments(List<Object> args)
-        {
-            if (args != null && args.Count == 1 && args[0] is ULWordHuntToolState)
-            {
+        public override Page GetHomePageWithArguments(List<Object> args) {
+            if (args != null && args.Count == 1 && args[0] is ULWordHuntToolState) {
                 return new ULWordHuntToolHomePage(args[0] as ULWordHuntToolState);
             }
 
             return new ULWordHuntToolHomePage();
         }
 
-        void EventCoordinatior_InterfaceLanguageDidChange(object sender, InterfaceLangaugeChangedEventArgs e)
-        {
+        void EventCoordinatior_InterfaceLanguageDidChange(object sender, InterfaceLangaugeChangedEventArgs e) {
             var mainWindow = Application.Current.MainWindow as MainForm;
             ULWordHuntToolHomePage homePage = mainWindow.Content as ULWordHuntToolHomePage;
 
@@ -82,18 +72,15 @@ namespace ULWordHuntTool
         /// The state last searched (or shown) by the page, when the page is showing and the state
         /// has a module; Replay reads the module.
         /// </summary>
-        public override CustomContentState StateToReplayOnNextAppLaunch()
-        {
+        public override CustomContentState StateToReplayOnNextAppLaunch() {
             var mainWindow = Application.Current.MainWindow as MainForm;
             var homePage = mainWindow.Content as ULWordHuntToolHomePage;
-            if (homePage == null)
-            {
+            if (homePage == null) {
                 return null;
             }
 
             var state = homePage.GetContentState() as ULWordHuntToolState;
-            if (state == null || state.Module == null)
-            {
+            if (state == null || state.Module == null) {
                 return null;
             }
             return state;

@@ -248,8 +248,6 @@ public unsafe struct ULRendererOptions
 /// </summary>
 public unsafe struct ULSearchOptions
 {
-	public const uint Size = 248;
-
 	public static void destroy(ULSearchOptions* o)
 	{
 		for (int i = 0; i < 7; i++)
@@ -285,8 +283,6 @@ public unsafe struct ULModuleType
 /// </summary>
 public unsafe struct ULRegistrationInfo
 {
-	public const uint Size = 96;
-
 	public static void destroy(ULRegistrationInfo* r)
 	{
 		ulstring.destroy((ulstring*)r);

@@ -87,7 +87,7 @@ namespace MelleTra.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Select a group..
+        ///   Looks up a localized string similar to General.
         /// </summary>
         public static string AddCardGroupLabel {
             get {
