@@ -290,8 +290,7 @@ namespace MelleTra {
 					// and only then changes group.
 					if (dragSourceItem.Group != dragTargetItem.Group) {
 						ReorderGroup(dragInsertionIndex, -1, dragTargetItem.Group);
-						string oldDragSourceItemGroup = dragSourceItem.Group;
-						ReorderGroup(-1, dragSourceItem.DisplayOrder, oldDragSourceItemGroup);
+						ReorderGroup(-1, dragSourceItem.DisplayOrder, dragSourceItem.Group);
 						dragSourceItem.Group = dragTargetItem.Group;
 						dragSourceItem.DisplayOrder = dragInsertionIndex;
 					}
