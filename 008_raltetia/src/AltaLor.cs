@@ -214,13 +214,17 @@ namespace raltetia
                     string newFilePath = Path.Combine(userAdditionsPath, userAdditionsFile.Name);
                     try
                     {
-                        // MoveTo fails when the target already exists. That file is then left in
-                        // the dictionary directory and is still loaded from there.
-                        userAdditionsFile.MoveTo(newFilePath);
+                        // When the target already exists, the user-additions copy is the one that is
+                        // loaded and written, so the legacy copy is removed instead of being loaded
+                        // a second time.
+                        if (File.Exists(newFilePath))
+                            userAdditionsFile.Delete();
+                        else
+                            userAdditionsFile.MoveTo(newFilePath);
                     }
                     catch (Exception)
                     {
-                        // If the file already exists at newFilePath, this fails.  That is OK.
+                        // A file that can't be moved or removed stays where it is.
                     }
                 }
             }
@@ -1618,8 +1622,7 @@ namespace raltetia
                 sb.Text = "";
             }
 
-            // navigationExtraData is not forwarded. Null is always passed on.
-            return AltaLor.NavigateToToolsHomepage(agent, null, args);
+            return AltaLor.NavigateToToolsHomepage(agent, navigationExtraData, args);
         }
 
         public static bool NavigateToToolsHomepage(ULWPFToolAgent agent, object navigationExtraData, List<object> args)
@@ -1642,7 +1645,7 @@ namespace raltetia
         {
             ULWPFToolAgent agent = AltaLor.FindToolAgentByName(agentName);
             // An unknown name yields a null agent, so this returns false without navigating.
-            return AltaLor.NavigateToToolsHomepage(agent, null, args);
+            return AltaLor.NavigateToToolsHomepage(agent, navigationExtraData, args);
         }
 
         public static void CauseDictionaryLookup(string searchText, ULModuleInfo moduleInfo)

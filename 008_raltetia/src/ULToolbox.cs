@@ -80,7 +80,7 @@ namespace raltetia
 					Object[] argValues = new Object[] { };
 					foreach (Type newType in types)									// for each type defined in the assembly
 					{	
-						if (newType.IsSubclassOf(ToolAgentType))					//   if the type is a subclass of ULWPFToolAgent
+						if (newType.IsSubclassOf(ToolAgentType) && !newType.IsAbstract && newType.GetConstructor(argTypes) != null)	//   if the type is a concrete subclass of ULWPFToolAgent with a parameterless constructor
 						{	
 							ConstructorInfo cinfo = newType.GetConstructor(argTypes);
 							ULWPFToolAgent newAgent = (ULWPFToolAgent)cinfo.Invoke(argValues);	//     define a new tool agent of that sub-class type and store it in toolAgents

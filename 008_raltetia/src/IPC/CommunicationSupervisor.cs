@@ -83,6 +83,8 @@ namespace raltetia.IPC
 		}
 			else
 		{
+			if (localMutex != null)
+				localMutex.Close();
 			newSupervisor = null;
 		}
 			return status;
@@ -272,7 +274,7 @@ namespace raltetia.IPC
 		public static IntPtr HandleWndProcMessage(int msg, IntPtr wParam, IntPtr lParam)
 		{
 			IntPtr result = IntPtr.Zero;
-			if (msg > CommunicationSupervisor.WM_APP)
+			if (msg > CommunicationSupervisor.WM_APP || msg == CommunicationSupervisor.WM_PASTE)
 			{
 				switch (msg) {
 					case WM_PASTE:

@@ -229,9 +229,11 @@ namespace raltetia.Tools
                     {
                         text.Append("Collins Pro ");
                     }
-                    text.Append(searchLanguage.GetDisplayableName());
+                    // The languages go in enum order, so a module and its reversed copy agree.
+                    bool inOrder = searchLanguage <= translationLanguage;
+                    text.Append((inOrder ? searchLanguage : translationLanguage).GetDisplayableName());
                     text.Append("-");
-                    text.Append(translationLanguage.GetDisplayableName());
+                    text.Append((inOrder ? translationLanguage : searchLanguage).GetDisplayableName());
                     if (Product == DALNETRAProduct.kULMedicalProduct)
                     {
                         text.Append(" (" + raltetia.Properties.Resources.ModuleSelectMed + ")");

@@ -82,7 +82,8 @@ namespace raltetia.Updater
 
         void updateSearchCancel_Click(object sender, RoutedEventArgs e)
         {
-            client.CancelAsync();
+            if (client != null)
+                client.CancelAsync();
             this.Close();
         }
 
@@ -219,7 +220,8 @@ namespace raltetia.Updater
                     if (!AltaLor.DictionarySizes.ContainsKey(fileName))
                     {
                         /* The dictionary was not already downloaded. */
-                        string updateDisplayName = update.SelectSingleNode(displayTextPath).InnerText;
+                        XmlNode displayText = update.SelectSingleNode(displayTextPath);
+                        string updateDisplayName = displayText != null ? displayText.InnerText : fileName;
                         string downloadURL = update.SelectSingleNode("./DownloadURL").InnerText;
                         string releaseNotesURL = null;
                         var releaseNotePath = update.SelectSingleNode(releaseNotePathString);
@@ -247,10 +249,12 @@ namespace raltetia.Updater
                 {
                     #region Getting data from XML object
                     string name = readComponent.SelectSingleNode("./Name").InnerText;
-                    string updateDisplayName = readComponent.SelectSingleNode(displayNamePath).InnerText;
+                    XmlNode displayName = readComponent.SelectSingleNode(displayNamePath);
+                    string updateDisplayName = displayName != null ? displayName.InnerText : name;
                     string displaySize = readComponent.SelectSingleNode("./DisplaySize").InnerText;
                     string size = readComponent.SelectSingleNode("./Size").InnerText;
-                    string releaseNotesURL = readComponent.SelectSingleNode(releaseNotePathString).InnerText;
+                    XmlNode releaseNotes = readComponent.SelectSingleNode(releaseNotePathString);
+                    string releaseNotesURL = releaseNotes != null ? releaseNotes.InnerText : null;
                     string downloadURL = readComponent.SelectSingleNode("./UpdateURL").InnerText;
                     string type = readComponent.SelectSingleNode("./Type").InnerText;
                     Version version = new Version(readComponent.SelectSingleNode("./Version").InnerText);
