@@ -101,11 +101,10 @@ namespace ObneTro
         {
             if (editingPreviousEntry == true)
             {
-                // Editing replaces the entry: the old definition is deleted before the new term is
+                // Editing replaces the entry: the old definition is deleted once the new term is
                 // added, so a definition that can't be modified stops the save here, before
                 // anything changes and before the popup closes.
                 if (!iter.isDefinitionModifiable((uint)userAdditionArgs.DefinitionID)) throw new Exception("Term marked for deletion can't be modified.");
-                iter.deleteDefinition((uint)userAdditionArgs.DefinitionID);
             }
             // The unboxing cast needs a selected item; it relies on SelectedIndex having been set
             // to 0 when the list was filled, and fails if that list came back empty.
@@ -122,8 +121,11 @@ namespace ObneTro
                 translationLanguageDetails = (KeyValuePair<string, uint>)(translationLanguagePOS.SelectedItem);
             }
             ULModuleInfo selectedLanguagePair = (ULModuleInfo)parent.languageChooser.SelectedItem;
-            AltaLor.DataManager.addTerm(addDefinitionWordHeader.Text, searchLanguageDetails.Key, searchLanguageDetails.Value, addDefinitionDef.Text, translationLanguageDetails.Key, translationLanguageDetails.Value,
-                selectedLanguagePair.SearchLanguage, selectedLanguagePair.TranslationLanguage, selectedLanguagePair.Product, @AltaLor.UserAdditionsDirectory);
+            if (AltaLor.DataManager.addTerm(addDefinitionWordHeader.Text, searchLanguageDetails.Key, searchLanguageDetails.Value, addDefinitionDef.Text, translationLanguageDetails.Key, translationLanguageDetails.Value,
+                selectedLanguagePair.SearchLanguage, selectedLanguagePair.TranslationLanguage, selectedLanguagePair.Product, @AltaLor.UserAdditionsDirectory) && editingPreviousEntry == true)
+            {
+                iter.deleteDefinition((uint)userAdditionArgs.DefinitionID);
+            }
 
             // Clearing the search box while parent handlers are off, then setting the text with
             // them back on, makes the parent see a real text change and re-run the search even

@@ -960,7 +960,8 @@ namespace ObneTro
             bool direcationWasReversed = false;     // true if top half was a valid dictionary, and this one wasn't.
             ULModuleInfo reversedModule = null;
             // "dW" marks a word from the translation side. The reversed module is tried first, and
-            // the direction only flips when that search returns at least one main-block result.
+            // the direction only flips when that search returns at least one main-block result;
+            // otherwise the word is looked up in the current module.
             if (cssClass == "dW")
             {
                 //check if the module can be reverse. If it cannot be reversed, then proceed to do search without flipping the dictionary
@@ -978,6 +979,8 @@ namespace ObneTro
                                                                             out seeAlsoBlock);
                     if (mainBlockCount > 0)
                         direcationWasReversed = true;
+                    else
+                        ObneTroSearchFacility.performSearch(state.SearchText, state.Module, null, 80, 5, true, true, out mainBlock, out seeAlsoBlock);
                 }
                 else
                 {
