@@ -155,9 +155,8 @@ namespace ULWordHuntTool
 
             EnableEventHandling();
 
-            // The constructor assumes PopulateLanguageMenu selected an item. With no modules
-            // installed, SelectedItem is null here.
-            if ((languageChooser.SelectedItem as ULModuleInfo).IsReversible)
+            // With no modules installed, nothing is selected and the swap button stays off.
+            if (languageChooser.SelectedItem != null && (languageChooser.SelectedItem as ULModuleInfo).IsReversible)
             {
                 swapLanguagesButton.IsEnabled = true;
             }
@@ -588,8 +587,8 @@ namespace ULWordHuntTool
         public void UpdateStatusBar()
         {
             // Both branches clear this tool's section first, so repeated calls do not stack status
-            // items.
-            if ( (languageChooser.SelectedItem as ULModuleInfo).IsRegistered == false)
+            // items. With nothing selected, the section is only cleared.
+            if (languageChooser.SelectedItem != null && (languageChooser.SelectedItem as ULModuleInfo).IsRegistered == false)
             {
                 MainWindow.ClearToolStatusBarSection();
                 StatusBarItem expirationStatusBarItem = new StatusBarItem();
