@@ -140,6 +140,8 @@ namespace MelleTra
                 autoAdvanceTimer.Tick -= autoAdvanceTimer_Tick;
                 autoAdvanceTimer.Stop();
             }
+            controlsTimer.Tick -= ControlsTimer_Tick;
+            controlsTimer.Stop();
         }
 
         #region Set up methods
@@ -237,7 +239,11 @@ namespace MelleTra
         void autoAdvanceTimer_Tick(object sender, EventArgs e)
         {
             next();
-            autoAdvanceTimer.Start();
+            // next() stops the timer when it closes the window at the last card.
+            if (autoAdvanceTimer.IsEnabled)
+            {
+                autoAdvanceTimer.Start();
+            }
         }
 
         void _elementFlow_SelectedIndexChanged(object sender, EventArgs e)
