@@ -27,7 +27,7 @@ namespace DALNETRA
 
 		/// <summary>
 		/// Copies fields from fixed byte offsets in the native stem, so these offsets must match
-		/// its layout; the part-of-speech rank is not read.
+		/// its layout.
 		/// </summary>
 		public unsafe DALNETRAStem(ULStem* stem)
 		{
@@ -35,6 +35,7 @@ namespace DALNETRA
 			this.mOriginalString = DALNETRAStringUtilities.convertUlString((ulstring*)((nint)stem + 4));
 			this.mStemmedString = DALNETRAStringUtilities.convertUlString((ulstring*)((nint)stem + 28));
 			this.mPartOfSpeech = DALNETRAStringUtilities.convertUlString((ulstring*)((nint)stem + 52));
+			this.mPartOfSpeechRank = *(uint*)((nint)stem + 76);
 			this.mTense = *(int*)((nint)stem + 80);
 			this.mPerson = *(int*)((nint)stem + 84);
 			this.mFormType = *(int*)((nint)stem + 88);
