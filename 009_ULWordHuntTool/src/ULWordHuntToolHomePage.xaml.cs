@@ -499,8 +499,9 @@ namespace ULWordHuntTool
         public ULWordHuntToolState CreateStateFromUI()
         {
             // The search options are read from checkboxes in the page's DOM. Before LoadCompleted
-            // there is nothing to read, so callers get null and DoSearchAndDrawResults ignores it.
-            if (webBrowserIsLoaded == false)
+            // there is nothing to read, and with no dictionary installed nothing to search in, so
+            // callers get null and DoSearchAndDrawResults ignores it.
+            if (webBrowserIsLoaded == false || languageChooser.SelectedItem == null)
             {
                 // Won't be able to get check box values if DOM not loaded
                 return null;
