@@ -1,4 +1,8 @@
-using System;using System.IO;using System.Collections.Generic;using System.Linq;using System.Text;
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
 using raltetia;
 using raltetia.Tools;
 using System.Runtime.InteropServices;
