@@ -106,16 +106,16 @@ namespace ULExamplesTool
         public override CustomContentState StateToReplayOnNextAppLaunch()
         {
             var mainWindow = Application.Current.MainWindow as raltetia.MainForm;
-            var activati = mainWindow.Content;
+            var content = mainWindow.Content;
 
-            if (activati == null)
+            if (content == null)
             {
                 return null;
             }
             
-            if (activati is ULExamplesToolHomePage)
+            if (content is ULExamplesToolHomePage)
             {
-                var homepage = activati as ULExamplesToolHomePage;
+                var homepage = content as ULExamplesToolHomePage;
                 var state = new ULExamplesToolState(homepage.languageChooser.SelectedIndex);
 
                 return state;
