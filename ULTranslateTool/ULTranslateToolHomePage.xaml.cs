@@ -250,7 +250,7 @@ namespace ULTranslateTool
         {
             // One-shot handler: removed at once so later loads do not steal focus.
             webBrowser.LoadCompleted -= new LoadCompletedEventHandler(webBrowserFocus_LoadCompleted);
-            IKeyboardInputSink sink = webBrowser as IKeyboardInputSink;
+            IKeyboardInputSink sink = webBrowser;
             sink.TabInto(new TraversalRequest(FocusNavigationDirection.First));
         }
 
