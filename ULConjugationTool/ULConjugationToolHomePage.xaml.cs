@@ -749,7 +749,7 @@ namespace ULConjugationTool
            ULConjugationToolState currentState = CreateContentStateFromUI();
 
             // Store our result
-            KeyValuePair<int, string> currentTenseForEnglish = new KeyValuePair<int, string>(-1,"");
+            KeyValuePair<int, string> currentTense = new KeyValuePair<int, string>(-1,"");
             KeyValuePair<int, string> previousTense = new KeyValuePair<int, string>(-1, "");
             ObservableCollection<KeyValuePair<int, string>> entries = new ObservableCollection<KeyValuePair<int, string>>();
 
@@ -764,7 +764,7 @@ namespace ULConjugationTool
 
                 if (currentState.Tense == tenseEntry.Key) {
                     // The user tense is the proper choice
-                    currentTenseForEnglish = tenseEntry;
+                    currentTense = tenseEntry;
                 }
 
                 if (selectThisTenseIfPossible == tenseEntry.Key) {
@@ -785,11 +785,11 @@ namespace ULConjugationTool
                 tenseChooser.SelectedItem = previousTense;
                 currentTenseCode = previousTense.Key;
             }
-            else if (currentTenseForEnglish.Key != -1)
+            else if (currentTense.Key != -1)
             {
                 // Keep the tense that is currently selected
-                tenseChooser.SelectedItem = currentTenseForEnglish;
-                currentTenseCode = currentTenseForEnglish.Key;
+                tenseChooser.SelectedItem = currentTense;
+                currentTenseCode = currentTense.Key;
             }
             else if (tenseChooser.Items.Count > 0)
             {
