@@ -172,7 +172,7 @@ namespace ULConjugationTool
                     DisableEventHandling();
                     // Handlers are detached so that choosing the startup language does not start a
                     // search before the page has loaded.
-                    languageChooser.SelectedItem = item as KeyValuePair<DALNETRALanguage, string>?;
+                    languageChooser.SelectedItem = item;
                     EnableEventHandling();
                     break;
                 }
