@@ -104,7 +104,7 @@ namespace ObneTro
                 // Editing replaces the entry: the old definition is deleted once the new term is
                 // added, so a definition that can't be modified stops the save here, before
                 // anything changes and before the popup closes.
-                if (!iter.isDefinitionModifiable((uint)userAdditionArgs.DefinitionID)) throw new Exception("Term marked for deletion can't be modified.");
+                if (!iter.isDefinitionModifiable(userAdditionArgs.DefinitionID)) throw new Exception("Term marked for deletion can't be modified.");
             }
             // The unboxing cast needs a selected item; it relies on SelectedIndex having been set
             // to 0 when the list was filled, and fails if that list came back empty.
@@ -124,7 +124,7 @@ namespace ObneTro
             if (AltaLor.DataManager.addTerm(addDefinitionWordHeader.Text, searchLanguageDetails.Key, searchLanguageDetails.Value, addDefinitionDef.Text, translationLanguageDetails.Key, translationLanguageDetails.Value,
                 selectedLanguagePair.SearchLanguage, selectedLanguagePair.TranslationLanguage, selectedLanguagePair.Product, @AltaLor.UserAdditionsDirectory) && editingPreviousEntry == true)
             {
-                iter.deleteDefinition((uint)userAdditionArgs.DefinitionID);
+                iter.deleteDefinition(userAdditionArgs.DefinitionID);
             }
 
             // Clearing the search box while parent handlers are off, then setting the text with
