@@ -171,8 +171,8 @@ namespace ObneTro
         {
             ULModuleInfo currentModuleInfo = (ULModuleInfo)(parent.languageChooser.SelectedItem);
             // The translation combo is hidden when both languages are the same or the translation
-            // language casts to 255, and it is then left without items or a selection.
-            if(currentModuleInfo.SearchLanguage == currentModuleInfo.TranslationLanguage || (int)currentModuleInfo.TranslationLanguage == 255)
+            // language is kULSynonyms, and it is then left without items or a selection.
+            if(currentModuleInfo.SearchLanguage == currentModuleInfo.TranslationLanguage || currentModuleInfo.TranslationLanguage == DALNETRALanguage.kULSynonyms)
             {
                 translationLanguagePOS.Visibility = Visibility.Hidden;
                 return;
