@@ -597,19 +597,19 @@ namespace ObneTro
             {
                 throw new Exception("Could not locate the term that is to be deleted.");
             }
-            DALNETRATerm t = it.current();
+            DALNETRATerm term = it.current();
             DALNETRADefinition def;
             try
             {
                 // Definition IDs from the page are 1-based and index the list with an offset of
                 // one. An ID outside the list makes the edit click do nothing.
-                def = t.mDefinitions[e.DefinitionID - 1];
+                def = term.mDefinitions[e.DefinitionID - 1];
             }
             catch (Exception)
             {
                 return;
             }
-            AddDefinitionPopup defWindow = new AddDefinitionPopup(t, def, it, e, this);
+            AddDefinitionPopup defWindow = new AddDefinitionPopup(term, def, it, e, this);
             defWindow.Owner = this.MainWindow;
             defWindow.ShowDialog();
         }
