@@ -179,7 +179,7 @@ namespace raltetia.Tools
                     {
                         text.Append(raltetia.Properties.Resources.ResourceManager.GetString(SearchLanguage.ToString()+"ModuleSelectDictionary", AltaLor.GetCurrentCulture()));
                     }
-                    else if ((int)TranslationLanguage == 0xFF)
+                    else if (TranslationLanguage == DALNETRALanguage.kULSynonyms)
                     {
                         text.Append(raltetia.Properties.Resources.ResourceManager.GetString(SearchLanguage.ToString() + "ModuleSelectThesaurus", AltaLor.GetCurrentCulture()));
                     }
@@ -361,7 +361,7 @@ namespace raltetia.Tools
                 // languages. Same-language modules (monolingual dictionaries) and a translation
                 // language of 0xFF (shown as a thesaurus in DisplayText) have no reverse
                 // direction.
-                if (searchLanguage == translationLanguage || (int)translationLanguage == 0xFF)
+                if (searchLanguage == translationLanguage || translationLanguage == DALNETRALanguage.kULSynonyms)
                 {
                     return false;
                 }
