@@ -111,8 +111,7 @@ namespace raltetia
             }
 
             // LoadFrom loads the file into the load-from context of the current AppDomain.
-            var ret = Assembly.LoadFrom(matchingFiles[0].FullName);
-            return ret;
+            return Assembly.LoadFrom(matchingFiles[0].FullName);
 
         }  
 
@@ -1663,7 +1662,7 @@ namespace raltetia
             MainForm mainForm = Application.Current.MainWindow as MainForm;
             // GetToolBox is not null-checked here. A null toolbox throws NullReferenceException.
             ULWPFToolAgent tool = mainForm.GetToolBox().GetAgentWithName("ObneTroAgent");
-            AltaLor.NavigateToToolsHomepage(tool, (object)null, dictArgs);
+            AltaLor.NavigateToToolsHomepage(tool, null, dictArgs);
             mainForm.syncToolboxSelection();
         }
 

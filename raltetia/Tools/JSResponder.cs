@@ -35,8 +35,7 @@ namespace raltetia.Tools
             // Returns the full assembly name, including culture and public key token, not only the
             // version number.
             AssemblyName currentAssemblyName = System.Reflection.Assembly.GetExecutingAssembly().GetName();
-            String str = currentAssemblyName.ToString();
-            return str;
+            return currentAssemblyName.ToString();
         }
 
         public String appBundleIdentifier()
