@@ -467,10 +467,10 @@ namespace raltetia
             {
                 // The name is used as a search pattern, so wildcard characters in directoryName
                 // would match several folders. Only the first is returned.
-                DirectoryInfo[] matchedDictionaryDirs = currentSearchPath.GetDirectories(directoryName, SearchOption.TopDirectoryOnly);
-                if (0 != matchedDictionaryDirs.Length)
+                DirectoryInfo[] matchedDirectories = currentSearchPath.GetDirectories(directoryName, SearchOption.TopDirectoryOnly);
+                if (0 != matchedDirectories.Length)
                 {
-                    return matchedDictionaryDirs[0];
+                    return matchedDirectories[0];
                 }
                 currentSearchPath = currentSearchPath.Parent;
             }

@@ -76,8 +76,8 @@ namespace raltetia.Tools
         {
             if (obj is ULWPFToolAgent)
             {
-                ULWPFToolAgent obj2 = obj as ULWPFToolAgent;
-                return this.ToolGroupSortOrder.CompareTo(obj2.ToolGroupSortOrder);
+                ULWPFToolAgent otherAgent = obj as ULWPFToolAgent;
+                return this.ToolGroupSortOrder.CompareTo(otherAgent.ToolGroupSortOrder);
             }
             else
                 throw new ArgumentException("Tried to compare a ULWPFToolAgent and a " + obj.ToString());
