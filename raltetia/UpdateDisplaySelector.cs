@@ -9,13 +9,13 @@ namespace raltetia
         {
             if(item != null && item is UpdateInfo)
             {
-                UpdateInfo ui = item as UpdateInfo;
+                UpdateInfo updateInfo = item as UpdateInfo;
                 Window window = System.Windows.Window.GetWindow(container);
-                if(ui.IsDownloaded)
+                if(updateInfo.IsDownloaded)
                 {
                     return window.FindResource("DownloadedTemplate") as DataTemplate;
                 }
-                else if(ui.CurrentlyDownloading)
+                else if(updateInfo.CurrentlyDownloading)
                 {
                     return window.FindResource("DownloadingTemplate") as DataTemplate;
                 }

@@ -15,19 +15,19 @@ namespace raltetia.Updater
                 UpdateInfo selectedItem = item as UpdateInfo;
                 // Resources are looked up from the hosting window, so the three template keys must
                 // be defined there or in its ancestors.
-                Window wnIndow = Window.GetWindow(container);
+                Window window = Window.GetWindow(container);
 
                 if (selectedItem.IsInstalled)
                 {
-                    return wnIndow.FindResource("DownloadedTemplate") as DataTemplate;
+                    return window.FindResource("DownloadedTemplate") as DataTemplate;
                 }
                 else if (selectedItem.CurrentlyInstalling)
                 {
-                    return wnIndow.FindResource("DownloadingTemplate") as DataTemplate;
+                    return window.FindResource("DownloadingTemplate") as DataTemplate;
                 }
                 else
                 {
-                    return wnIndow.FindResource("NotDownloadedTemplate") as DataTemplate;
+                    return window.FindResource("NotDownloadedTemplate") as DataTemplate;
                 }
             }
 
