@@ -124,9 +124,8 @@ namespace raltetia.IPC
         /// </summary>
         public static void ShutdownTheHotkey()
         {
-            FileInfo installerBinariesAddress = AltaLor.GetHotkeyAssembly();
-            Assembly hotkeyRoutineAssembly = null;
-            hotkeyRoutineAssembly = Assembly.LoadFile(installerBinariesAddress.FullName);
+            FileInfo hotkeyAssemblyFile = AltaLor.GetHotkeyAssembly();
+            Assembly hotkeyRoutineAssembly = Assembly.LoadFile(hotkeyAssemblyFile.FullName);
             Type hotkeyFunctions = hotkeyRoutineAssembly.GetType("TortaRo.IPC.RemoteMethods");
             if (hotkeyClientChannel == null)
             {
@@ -166,9 +165,8 @@ namespace raltetia.IPC
         /// <param name="newKey">The key to listen for.</param>
         public static void ChangeCurrentHotKey(Keys newKey)
         {
-            FileInfo installerBinariesAddress = AltaLor.GetHotkeyAssembly();
-            Assembly hotkeyRoutineAssembly = null;
-            hotkeyRoutineAssembly = Assembly.LoadFile(installerBinariesAddress.FullName);
+            FileInfo hotkeyAssemblyFile = AltaLor.GetHotkeyAssembly();
+            Assembly hotkeyRoutineAssembly = Assembly.LoadFile(hotkeyAssemblyFile.FullName);
             Type hotkeyFunctions = hotkeyRoutineAssembly.GetType("TortaRo.IPC.RemoteMethods");
             if (hotkeyClientChannel == null)
             {
@@ -195,8 +193,8 @@ namespace raltetia.IPC
         public static bool ThisInstanceIsAlone()
         {
             Process p = Process.GetCurrentProcess();
-            string s = p.ProcessName;
-            bool isAlone = Process.GetProcessesByName(s).Length == 1;
+            string processName = p.ProcessName;
+            bool isAlone = Process.GetProcessesByName(processName).Length == 1;
             return isAlone;
         }
 
@@ -399,7 +397,7 @@ namespace raltetia.IPC
 					// The module matches the search language, no translation language
 					// was requested and the module is not reversible.
 				else if (searchLanguage == mi.SearchLanguage && 
-					transLanguage == 0 && mi.IsReversible == false)
+					transLanguage == DALNETRALanguage.kULNeutralLanguage && mi.IsReversible == false)
 				{
 					theRightOne = mi;
 					break;
