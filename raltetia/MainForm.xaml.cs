@@ -209,7 +209,7 @@ namespace raltetia
             // Messages at 0x8000 and above (the application-defined range), and message 0x0302, go
             // to the communication supervisor. Its return value becomes the result. These messages
             // are not marked handled, so default processing still runs.
-            if ((msg >= 0x8000) || (msg == 0x0302))
+            if ((msg >= CommunicationSupervisor.WM_APP) || (msg == CommunicationSupervisor.WM_PASTE))
             {
                 result = CommunicationSupervisor.HandleWndProcMessage(msg, wParam, lParam);
             }
@@ -590,11 +590,11 @@ namespace raltetia
         private void InterfaceLangItem_UnChecked(object sender, RoutedEventArgs e)
         {
             CultureInfo old = AltaLor.GetCurrentCulture();
-            CultureInfo unchecked_item = (sender as MenuItem).DataContext as CultureInfo;
+            CultureInfo uncheckedCulture = (sender as MenuItem).DataContext as CultureInfo;
 
             // Unchecking the active language is undone, so exactly one item stays checked. The
             // Checked handler is detached so that rechecking does not reapply the culture.
-            if (unchecked_item.Equals(old))
+            if (uncheckedCulture.Equals(old))
             {
                 MenuItem checkedItem = sender as MenuItem;
 
