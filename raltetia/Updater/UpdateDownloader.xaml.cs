@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Reflection;
 using System.IO;
 using System.Linq;
@@ -84,7 +83,7 @@ namespace raltetia.Updater
 					launchInstaller.EnableRaisingEvents = true;
 					launchInstaller.StartInfo.FileName = this.updateInstallerUpdate.DownloadedInstallerPath;
 					launchInstaller.StartInfo.Arguments = "/SILENT /LANG=" + raltetia.Properties.Resources.Culture.Name;
-					launchInstaller.Exited += p_Exited;
+					launchInstaller.Exited += launchInstaller_Exited;
 					launchInstaller.Start();
 				}
 			}
@@ -140,7 +139,7 @@ namespace raltetia.Updater
 			Application.Current.Shutdown();
 		}
 
-		void p_Exited(object sender, EventArgs e)
+		void launchInstaller_Exited(object sender, EventArgs e)
 		{
 			int exitCode = (sender as Process).ExitCode;
 			if (exitCode == 0)
