@@ -48,11 +48,11 @@ namespace raltetia
                 return false;
             }
 
-            IntPtr mWindowHandle = (new WindowInteropHelper(window)).Handle;
+            IntPtr windowHandle = (new WindowInteropHelper(window)).Handle;
 
             // The handle is zero until the window has been shown, so this must run after that
             // point.
-            if (mWindowHandle == IntPtr.Zero)
+            if (windowHandle == IntPtr.Zero)
             {
                 throw new InvalidOperationException("The Window must be shown before extending glass.");
             }
@@ -60,12 +60,12 @@ namespace raltetia
             // Set the background to transparent from both the WPF and Win32 perspectives
             window.Background = Brushes.Transparent;
             // Both layers must be transparent or the extended glass is painted over.
-            HwndSource.FromHwnd(mWindowHandle).CompositionTarget.BackgroundColor = Colors.Transparent;
+            HwndSource.FromHwnd(windowHandle).CompositionTarget.BackgroundColor = Colors.Transparent;
 
             MARGINS mgn = new MARGINS(margin);
             // PreserveSig is false, so a failing HRESULT from either call is raised as an
             // exception.
-            DwmExtendFrameIntoClientArea(mWindowHandle, ref mgn);
+            DwmExtendFrameIntoClientArea(windowHandle, ref mgn);
             return true;
         }
     }
