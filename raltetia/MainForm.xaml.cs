@@ -721,8 +721,7 @@ namespace raltetia
         /// <param name="e">Arguments.</param>
         private void howToOrderMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            StringBuilder sb;
-                sb = new StringBuilder("http://www.dictionary-vendor.example/");
+            StringBuilder sb = new StringBuilder("http://www.dictionary-vendor.example/");
 
             // Only Spanish, French and German have their own paths. Any other culture, including a
             // regional name such as "es-ES", falls back to "en/".
