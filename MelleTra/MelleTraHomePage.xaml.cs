@@ -68,7 +68,7 @@ namespace MelleTra {
 		protected DataGridRow dragTargetItemContainer;
 		protected ULFlashcard dragSourceItem;
 		protected ULFlashcard dragTargetItem;
-		protected Point dragInitialMousePosition;
+		protected Point dragCurrentMousePosition;
 		protected Point possibleDragStart;
 		protected int dragInsertionIndex;
 		protected bool isInFirstHalf;
@@ -137,7 +137,7 @@ namespace MelleTra {
 			// again, its group is removed and added back, so it moves to the end of the list after
 			// gaining the new module.
 			ObservableCollection<ULModuleInfoGroup> availableModulesGroups = new ObservableCollection<ULModuleInfoGroup>();
-			Dictionary<KeyValuePair<DALNETRALanguage, DALNETRALanguage>, ULModuleInfoGroup> tmpStorage =
+			Dictionary<KeyValuePair<DALNETRALanguage, DALNETRALanguage>, ULModuleInfoGroup> groupsByLanguagePair =
 				new Dictionary<KeyValuePair<DALNETRALanguage, DALNETRALanguage>, ULModuleInfoGroup>();
 			DALNETRAModuleType[] dictionaryList = AltaLor.DataManager.getDictionaryList();
 			foreach (DALNETRAModuleType dict in dictionaryList) {
@@ -162,22 +162,22 @@ namespace MelleTra {
 				}
 				// Reversible modules add their reversed counterpart to the same group as the
 				// regular module.
-				if (!tmpStorage.ContainsKey(languagePair)) {
+				if (!groupsByLanguagePair.ContainsKey(languagePair)) {
 					ULModuleInfoGroup grp = new ULModuleInfoGroup(dict.mFirstLanguage, dict.mSecondLanguage);
 					grp.Add(regularModule);
 					if (reversedModule != null) {
 						grp.Add(reversedModule);
 					}
 					availableModulesGroups.Add(grp);
-					tmpStorage[languagePair] = grp;
+					groupsByLanguagePair[languagePair] = grp;
 				}
 				else {
-					availableModulesGroups.Remove(tmpStorage[languagePair]);
-					tmpStorage[languagePair].Add(regularModule);
+					availableModulesGroups.Remove(groupsByLanguagePair[languagePair]);
+					groupsByLanguagePair[languagePair].Add(regularModule);
 					if (reversedModule != null) {
-						tmpStorage[languagePair].Add(reversedModule);
+						groupsByLanguagePair[languagePair].Add(reversedModule);
 					}
-					availableModulesGroups.Add(tmpStorage[languagePair]);
+					availableModulesGroups.Add(groupsByLanguagePair[languagePair]);
 				}
 			}
 			languageChooser.ItemsSource = availableModulesGroups;
@@ -189,7 +189,7 @@ namespace MelleTra {
 		public void DisableEventHandling() {
 			AltaLor.EventCoordinatior.InterfaceLanguageDidChange -= new InterfaceLanguageDidChangeHandler(EventCoordinatior_InterfaceLanguageDidChange);
 			cvs.Filter -= new FilterEventHandler(ListViewFilter);
-			cardsListView.MouseMove -= new MouseEventHandler(MelleTraClass_MouseMove);
+			cardsListView.MouseMove -= new MouseEventHandler(cardsListView_MouseMove);
 			cardsListView.DragEnter -= new DragEventHandler(cardsListView_DragEnter);
 			cardsListView.DragLeave -= new DragEventHandler(cardsListView_DragLeave);
 			cardsListView.DragOver -= new DragEventHandler(cardsListView_DragOver);
@@ -209,7 +209,7 @@ namespace MelleTra {
 			AltaLor.EventCoordinatior.InterfaceLanguageDidChange += new InterfaceLanguageDidChangeHandler(EventCoordinatior_InterfaceLanguageDidChange);
 			cvs.Filter += new FilterEventHandler(ListViewFilter);
 			languageChooser.SelectionChanged += new SelectionChangedEventHandler(languageChooser_SelectionChanged);
-			cardsListView.MouseMove += new MouseEventHandler(MelleTraClass_MouseMove);
+			cardsListView.MouseMove += new MouseEventHandler(cardsListView_MouseMove);
 			cardsListView.DragEnter += new DragEventHandler(cardsListView_DragEnter);
 			cardsListView.DragLeave += new DragEventHandler(cardsListView_DragLeave);
 			cardsListView.DragOver += new DragEventHandler(cardsListView_DragOver);
@@ -328,11 +328,11 @@ namespace MelleTra {
 		/// last MouseDown. Rows being edited are not dragged, so text selection keeps working.
 		/// DoDragDrop blocks until the drop ends, so the cleanup that follows runs after Drop.
 		/// </summary>
-		private void MelleTraClass_MouseMove(object sender, MouseEventArgs e) {
+		private void cardsListView_MouseMove(object sender, MouseEventArgs e) {
 			if (e.LeftButton == MouseButtonState.Pressed) {
-				dragInitialMousePosition = e.GetPosition(cardsListView);
+				dragCurrentMousePosition = e.GetPosition(cardsListView);
 
-				if (IsMovementBigEnough(dragInitialMousePosition)) {
+				if (IsMovementBigEnough(dragCurrentMousePosition)) {
 					dragSourceItemContainer = FindVisualParent<DataGridRow>(e.OriginalSource as UIElement);
 
 					if (dragSourceItemContainer != null) {
@@ -559,9 +559,9 @@ namespace MelleTra {
 			}
 		}
 
-		public bool IsMovementBigEnough(Point initialMousePosition) {
-			return (Math.Abs(possibleDragStart.X - initialMousePosition.X) >= SystemParameters.MinimumHorizontalDragDistance) ||
-				(Math.Abs(possibleDragStart.Y - initialMousePosition.Y) >= SystemParameters.MinimumVerticalDragDistance);
+		public bool IsMovementBigEnough(Point currentMousePosition) {
+			return (Math.Abs(possibleDragStart.X - currentMousePosition.X) >= SystemParameters.MinimumHorizontalDragDistance) ||
+				(Math.Abs(possibleDragStart.Y - currentMousePosition.Y) >= SystemParameters.MinimumVerticalDragDistance);
 		}
 
 		/// <summary>
