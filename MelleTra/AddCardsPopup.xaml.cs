@@ -85,17 +85,17 @@ namespace MelleTra
             // Add Card to data
             ULModuleInfoGroup infoGroup = parent.languageChooser.SelectedItem as ULModuleInfoGroup;
 
-            string displayOrder = this.addCardGroup.Text;
+            string groupName = this.addCardGroup.Text;
             // An empty group name falls back to the default group label, so a card never has an
             // empty group.
-            if (String.IsNullOrEmpty(displayOrder))
-                displayOrder = Properties.Resources.AddCardGroupLabel;
+            if (String.IsNullOrEmpty(groupName))
+                groupName = Properties.Resources.AddCardGroupLabel;
 
             // The group's current count becomes the new card's display order, so it goes after the
             // existing cards.
-            ULFlashcard newCard = new ULFlashcard(displayOrder,
+            ULFlashcard newCard = new ULFlashcard(groupName,
                 this.addCardSide1Text.Text, this.addCardSide2Text.Text, true,
-                FlashcardsData.GetGroup(displayOrder).Count, infoGroup.GroupDisplayName,
+                FlashcardsData.GetGroup(groupName).Count, infoGroup.GroupDisplayName,
                 infoGroup.ULSearchLanguageAsString, infoGroup.ULTranslationLanguageAsString);
 
             FlashcardsData.Add(newCard);
