@@ -84,7 +84,7 @@ namespace MelleTra
             // controls and the "cvs" resource only exist after it.
             InitializeComponent();
 
-            Loaded += Window1_Loaded;
+            Loaded += FlashcardsDisplay_Loaded;
 
             fadeControlsAnimation = new DoubleAnimation();
             // Fades the controls from fully opaque to transparent over one second.
@@ -146,17 +146,17 @@ namespace MelleTra
 
         #region Set up methods
 
-        void Window1_Loaded(object sender, RoutedEventArgs e)
+        void FlashcardsDisplay_Loaded(object sender, RoutedEventArgs e)
         {
 
             // Walks down the first-child chain of the template until it reaches the ElementFlow.
             // This requires ElementFlow to lie on that chain, or GetChild fails on a leaf.
-            DependencyObject v = VisualTreeHelper.GetChild(_itemsControl, 0);
-            while (!(v is ElementFlow))
+            DependencyObject child = VisualTreeHelper.GetChild(_itemsControl, 0);
+            while (!(child is ElementFlow))
             {
-                v = VisualTreeHelper.GetChild(v, 0);
+                child = VisualTreeHelper.GetChild(child, 0);
             }
-            _elementFlow = v as ElementFlow;
+            _elementFlow = child as ElementFlow;
 
             // The index is set before the handlers are attached, so the initial selection neither
             // restarts the timer nor updates the arrows.
