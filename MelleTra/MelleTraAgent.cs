@@ -62,18 +62,15 @@ namespace MelleTra
 
         public override System.Windows.Navigation.CustomContentState StateToReplayOnNextAppLaunch()
         {
-            System.Windows.Navigation.CustomContentState contentState;
             // Only the language chooser index is kept, and only when the flashcards page is
             // showing; otherwise null is returned.
-            Object page = ((Application.Current.MainWindow as MainForm) as ContentControl).Content;
+            Object page = (Application.Current.MainWindow as MainForm).Content;
             if (page == null)
                 return null;
             else if (page is MelleTraHomePage)
-                contentState = new MelleTraState((page as MelleTraHomePage).languageChooser.SelectedIndex);
+                return new MelleTraState((page as MelleTraHomePage).languageChooser.SelectedIndex);
             else
                 return null;
-
-            return contentState;
         }
 
         #endregion
