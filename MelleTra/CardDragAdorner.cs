@@ -23,23 +23,23 @@ namespace MelleTra
         /// <summary> Adorner Layer in which the adorner resides </summary>
         private AdornerLayer adornerLayer;
 
-        /// <summary> Constructor of the DraggableAdoner </summary>
-        /// <param name="dragDropData"> Source DataGridRow </param>
+        /// <summary> Constructor of the CardDragAdorner </summary>
+        /// <param name="dragSourceRow"> Source DataGridRow </param>
         /// <param name="adornedElement"> Parent UIElement/Window </param>
         /// <param name="adornerLayer"> AdornerLayer in which the Adorner should reside </param>
-        public CardDragAdorner(DataGridRow dragDropData, UIElement adornedElement, AdornerLayer adornerLayer)
+        public CardDragAdorner(DataGridRow dragSourceRow, UIElement adornedElement, AdornerLayer adornerLayer)
             : base(adornedElement)
         {
             this.adornerLayer = adornerLayer;
 
             // Create DataGridRow using VisualBrush
-            var visual = new VisualBrush(dragDropData);
+            var visual = new VisualBrush(dragSourceRow);
             // The VisualBrush keeps drawing the live row rather than a snapshot. The size comes
             // from the row's current layout, so a row that has not been laid out gives a 0×0
             // image.
             var rectangle = new Rectangle();
-            rectangle.Width = dragDropData.ActualWidth;
-            rectangle.Height = dragDropData.ActualHeight;
+            rectangle.Width = dragSourceRow.ActualWidth;
+            rectangle.Height = dragSourceRow.ActualHeight;
             rectangle.Fill = visual;
 
             // Initialize ContentPresenter with the rectangle that is same as DataGridRow

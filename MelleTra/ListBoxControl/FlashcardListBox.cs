@@ -66,14 +66,14 @@ namespace MelleTra.ListBoxControl
         {
             // This cast holds because GetContainerForItemOverride always returns a
             // FlashcardListBoxItem.
-            var _element = (FlashcardListBoxItem) element;
+            var container = (FlashcardListBoxItem) element;
             // ItemBackTemplate must be set before containers are generated; if it is null this
             // line throws. LoadContent builds a new tree for each container, so every card gets
             // its own back side. The template root must be a FrameworkElement.
-            _element.CardBack = (FrameworkElement) ItemBackTemplate.LoadContent();
+            container.CardBack = (FrameworkElement) ItemBackTemplate.LoadContent();
             // The back side gets no DataContext from the container, so it is bound to the item
             // directly.
-            _element.CardBack.DataContext = item;
+            container.CardBack.DataContext = item;
 
             base.PrepareContainerForItemOverride(element, item);
         }        
