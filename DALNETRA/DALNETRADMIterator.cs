@@ -266,9 +266,9 @@ namespace DALNETRA
 		/// <summary>
 		/// Both branches destroy, free and null the pointer, so disposing twice does nothing.
 		/// </summary>
-		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (b)
+			if (disposing)
 			{
 				ULDMIterator* iterator = this.mULDMIterator;
 				if (iterator != null)

@@ -423,9 +423,9 @@ namespace DALNETRA
 			return DALNETRAStringUtilities.takeUlString(result);
 		}
 
-		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool flag)
+		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (flag)
+			if (disposing)
 			{
 					ULDataManager* ptr = dataManager;
 					if (ptr != null)

@@ -106,7 +106,7 @@ namespace DALNETRA
 			return false;
 		}
 
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 		}
 

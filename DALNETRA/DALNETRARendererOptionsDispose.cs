@@ -16,7 +16,7 @@ namespace DALNETRA
 		/// <summary>
 		/// Destroys, frees and nulls the native options, so disposing twice does nothing.
 		/// </summary>
-		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			ULRendererOptions* options = this.mRendererOptions;
 			if (options != null)

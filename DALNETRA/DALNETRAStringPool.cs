@@ -128,9 +128,9 @@ namespace DALNETRA
 		/// Both branches free the pool the same way; nulling the pointer makes repeated disposal
 		/// harmless.
 		/// </summary>
-		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool b)
+		protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (b)
+			if (disposing)
 			{
 				ULStringPool* pool = this.mStringPool;
 				if (pool != null)

@@ -76,9 +76,9 @@ namespace DALNETRA
             Module1.zn(v, verb);
         }
 
-        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool flag)
+        protected virtual unsafe void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if(flag)
+			if(disposing)
 			{
                 ULVerb* pulVerb;
                 
