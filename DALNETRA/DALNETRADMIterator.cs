@@ -177,15 +177,15 @@ namespace DALNETRA
 		/// The 1-based definition id is passed as is; range checking is left to the native call.
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
-		public unsafe bool isDefinitionModifiable(uint definitionIndex)
+		public unsafe bool isDefinitionModifiable(uint definitionID)
 		{
-			return ULDMIterator.isDefinitionModifiable(this.mULDMIterator, (int)definitionIndex);
+			return ULDMIterator.isDefinitionModifiable(this.mULDMIterator, (int)definitionID);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
-		public unsafe bool deleteDefinition(uint definitionIndex)
+		public unsafe bool deleteDefinition(uint definitionID)
 		{
-			return ULDMIterator.deleteDefinition(this.mULDMIterator, (int)definitionIndex);
+			return ULDMIterator.deleteDefinition(this.mULDMIterator, (int)definitionID);
 		}
 
 		/// <summary>
