@@ -56,10 +56,9 @@ namespace DALNETRA
 			mNoExactMatchString = String.Copy(options.mNoExactMatchString);
 			mURL = String.Copy(options.mURL);
 			mSource = String.Copy(options.mSource);
-            DALNETRADMRegexOptions regOptions = options.mRegexOptions;
-            DALNETRADMRegexOptions andRegOptions = new DALNETRADMRegexOptions();
-            andRegOptions.op_Assign(regOptions);
-            mRegexOptions =   andRegOptions;
+            DALNETRADMRegexOptions regOptions = new DALNETRADMRegexOptions();
+            regOptions.op_Assign(options.mRegexOptions);
+            mRegexOptions = regOptions;
         }
 
 		public void clear()
@@ -85,12 +84,11 @@ namespace DALNETRA
 			mURL = "";
 			mSource = "";
 
-            DALNETRADMRegexOptions regOptionsl = mRegexOptions;
-            regOptionsl.mUsePOSIX = false;
-            regOptionsl.mCaseSensitive = false;
-            regOptionsl.mWholeWordsOnly = true;
-            regOptionsl.mIgnoreAccents = true;
-            regOptionsl.mSearchInDefinitions = false;
+            mRegexOptions.mUsePOSIX = false;
+            mRegexOptions.mCaseSensitive = false;
+            mRegexOptions.mWholeWordsOnly = true;
+            mRegexOptions.mIgnoreAccents = true;
+            mRegexOptions.mSearchInDefinitions = false;
         }
 
 		public DALNETRASearchOptions clone()
