@@ -50,15 +50,14 @@ namespace DALNETRA
 			this.mPriority = def.mPriority;
 			// Features are copied pair by pair so the copy shares no pair objects with the source.
 			uint count = (uint)def.mFeatures.Length;
-			this.mFeatures = new DALNETRAPair<string, uint>[(int)count];
+			this.mFeatures = new DALNETRAPair<string, uint>[count];
 			uint index = 0u;
 			if (0u < count)
 			{
 				do
 				{
-					DALNETRAPair<string, uint> feature = def.mFeatures[(int)index];
-					DALNETRAPair<string, uint> copy = new DALNETRAPair<string, uint>(string.Copy(feature.mFirst), feature.mSecond);
-					this.mFeatures[(int)index] = copy;
+					DALNETRAPair<string, uint> feature = def.mFeatures[index];
+					this.mFeatures[index] = new DALNETRAPair<string, uint>(string.Copy(feature.mFirst), feature.mSecond);
 					index += 1u;
 				}
 				while (index < count);
@@ -93,9 +92,9 @@ namespace DALNETRA
 			{
 				do
 				{
-					if (features[(int)index].mSecond == type)
+					if (features[index].mSecond == type)
 					{
-						value = string.Copy(features[(int)index].mFirst);
+						value = string.Copy(features[index].mFirst);
 						return true;
 					}
 					index += 1u;

@@ -54,14 +54,13 @@ namespace DALNETRA
 			// Each definition is copied through its own deep-copy constructor, so definitions must
 			// also have non-null fields.
 			uint definitionCount = (uint)term.mDefinitions.Length;
-			this.mDefinitions = new DALNETRADefinition[(int)definitionCount];
+			this.mDefinitions = new DALNETRADefinition[definitionCount];
 			uint definitionIndex = 0u;
 			if (0u < definitionCount)
 			{
 				do
 				{
-					DALNETRADefinition definition = new DALNETRADefinition(term.mDefinitions[(int)definitionIndex]);
-					this.mDefinitions[(int)definitionIndex] = definition;
+					this.mDefinitions[definitionIndex] = new DALNETRADefinition(term.mDefinitions[definitionIndex]);
 					definitionIndex += 1u;
 				}
 				while (definitionIndex < definitionCount);
@@ -69,15 +68,14 @@ namespace DALNETRA
 			// Features are rebuilt pair by pair with copied text, so the new term shares no pair
 			// objects.
 			uint featureCount = (uint)term.mFeatures.Length;
-			this.mFeatures = new DALNETRAPair<string, uint>[(int)featureCount];
+			this.mFeatures = new DALNETRAPair<string, uint>[featureCount];
 			uint featureIndex = 0u;
 			if (0u < featureCount)
 			{
 				do
 				{
-					DALNETRAPair<string, uint> feature = term.mFeatures[(int)featureIndex];
-					DALNETRAPair<string, uint> copy = new DALNETRAPair<string, uint>(string.Copy(feature.mFirst), feature.mSecond);
-					this.mFeatures[(int)featureIndex] = copy;
+					DALNETRAPair<string, uint> feature = term.mFeatures[featureIndex];
+					this.mFeatures[featureIndex] = new DALNETRAPair<string, uint>(string.Copy(feature.mFirst), feature.mSecond);
 					featureIndex += 1u;
 				}
 				while (featureIndex < featureCount);
@@ -116,9 +114,9 @@ namespace DALNETRA
 			{
 				do
 				{
-					if (features[(int)index].mSecond == type)
+					if (features[index].mSecond == type)
 					{
-						value = string.Copy(features[(int)index].mFirst);
+						value = string.Copy(features[index].mFirst);
 						return true;
 					}
 					index += 1u;
