@@ -1,5 +1,4 @@
 using System;
-using nint = System.IntPtr;
 using System.Runtime.CompilerServices;
 using System.Security;
 using DALNETRA;
@@ -46,10 +45,10 @@ namespace DALNETRA
 		public unsafe void convertULDMRegexOptions(ULDMRegexOptions* options)
 		{
 			*(bool*)options = this.mUsePOSIX;
-			*(bool*)((nint)options + 1) = this.mCaseSensitive;
-			*(bool*)((nint)options + 2) = this.mWholeWordsOnly;
-			*(bool*)((nint)options + 3) = this.mIgnoreAccents;
-			*(bool*)((nint)options + 4) = this.mSearchInDefinitions;
+			*(bool*)((byte*)options + 1) = this.mCaseSensitive;
+			*(bool*)((byte*)options + 2) = this.mWholeWordsOnly;
+			*(bool*)((byte*)options + 3) = this.mIgnoreAccents;
+			*(bool*)((byte*)options + 4) = this.mSearchInDefinitions;
 		}
 
 		[SpecialName]

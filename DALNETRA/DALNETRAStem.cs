@@ -1,5 +1,4 @@
 using System;
-using nint = System.IntPtr;
 using System.Security;
 using DALNETRA;
 
@@ -32,14 +31,14 @@ namespace DALNETRA
 		public unsafe DALNETRAStem(ULStem* stem)
 		{
 			this.mType = *(int*)stem;
-			this.mOriginalString = DALNETRAStringUtilities.convertUlString((ulstring*)((nint)stem + 4));
-			this.mStemmedString = DALNETRAStringUtilities.convertUlString((ulstring*)((nint)stem + 28));
-			this.mPartOfSpeech = DALNETRAStringUtilities.convertUlString((ulstring*)((nint)stem + 52));
-			this.mPartOfSpeechRank = *(uint*)((nint)stem + 76);
-			this.mTense = *(int*)((nint)stem + 80);
-			this.mPerson = *(int*)((nint)stem + 84);
-			this.mFormType = *(int*)((nint)stem + 88);
-			this.mGender = *(int*)((nint)stem + 92);
+			this.mOriginalString = DALNETRAStringUtilities.convertUlString((ulstring*)((byte*)stem + 4));
+			this.mStemmedString = DALNETRAStringUtilities.convertUlString((ulstring*)((byte*)stem + 28));
+			this.mPartOfSpeech = DALNETRAStringUtilities.convertUlString((ulstring*)((byte*)stem + 52));
+			this.mPartOfSpeechRank = *(uint*)((byte*)stem + 76);
+			this.mTense = *(int*)((byte*)stem + 80);
+			this.mPerson = *(int*)((byte*)stem + 84);
+			this.mFormType = *(int*)((byte*)stem + 88);
+			this.mGender = *(int*)((byte*)stem + 92);
 		}
 	}
 }
